@@ -16,7 +16,7 @@ namespace Enemies
 		private SoundEffect expl;
 		private EnemyManager m_manager;
 
-		public BaddieSpawner(int i, EnemyManager manager):base(i, "outfits/enemies/tank/outfit", 600f, 0.65f, manager, true)
+		public BaddieSpawner(int i, EnemyManager manager):base(i, "outfits/enemies/tank/outfit", 600, 0.65f, manager, true)
 		{
 			particleImg = SpriteManager.GetImage("images/other/fireparticle");
 			expl = SoundManager.GetSoundEffect("sounds/units/explode1");

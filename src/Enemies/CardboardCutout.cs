@@ -13,7 +13,7 @@ namespace Enemies
     class CardboardCutout : EnemyUnit
     {
         public CardboardCutout(int i, EnemyManager manager)
-            : base(i, "outfits/enemies/cardboard/outfit", 200f, .5f, manager, true)
+            : base(i, "outfits/enemies/cardboard/outfit", 200, .5f, manager, true)
         {
             // One row per index, 60 pixels apart from y 250, and 200 pixels in from the right edge
             // of the screen.

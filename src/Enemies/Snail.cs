@@ -14,7 +14,7 @@ namespace Enemies
     class Snail : EnemyUnit
     {
         int atkTimer;
-        public Snail(int i, EnemyManager manager) : base(i, "outfits/enemies/snail/outfit", 400, .7f, manager)
+        public Snail(int i, EnemyManager manager) : base(i, "outfits/enemies/snail/outfit", 400, .7f, manager, true)
         {
             m_fSpeed = 30;
         }

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Audio;
 
 using SoundClass = Microsoft.Xna.Framework.Audio.SoundEffect;
 using ImportData;
+using Renderer;
 
 namespace MusicPlayer
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MathTools;
 
 using Renderer;
-using AttributeManagement;
 
 #endregion
 

@@ -12,11 +12,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 using Renderer;
-using CharacterInfo;
 using Skeleton;
 using Screens;
 using MusicPlayer;
@@ -103,6 +101,7 @@ namespace PrototypeDefense
     private static bool[] m_challengesWon;
     private static int[] m_levelsWon;
     private const int TrophyCount = 19;
+    public const int DIFFICULTY_EASY = 0, DIFFICULTY_MEDIUM = 1;
 
     private static bool m_bMessageDisplayed;
     private static int m_iMessageDisplayMinute;
@@ -167,9 +166,9 @@ namespace PrototypeDefense
       m_stkScreens = new List<Screen>();
 
       // Set up a new basic effect, and enable vertex colors.
-      positionColorVertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
+      positionColorVertexDeclaration = VertexPositionColor.VertexDeclaration;
 
-      b = new BasicEffect(graphics.GraphicsDevice, null)
+      b = new BasicEffect(graphics.GraphicsDevice)
       {
           VertexColorEnabled = true
       };
@@ -328,13 +327,12 @@ namespace PrototypeDefense
       GraphicsDevice.Clear(new Color(33, 28, 43));
 
       //Turn on wrapping - so we can see our repeating card texture over the whole screen
-      GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-      GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+      GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
       GameBeginDraw();
 
       SceneRenderer.SetActiveTexture(null);
-      spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+      spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
       SceneRenderer.IniFrame(false);
 
@@ -359,7 +357,7 @@ namespace PrototypeDefense
         GameBeginDraw();
 
         SceneRenderer.SetActiveTexture(null);
-        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         Renderer.SceneRenderer.IniFrame(false);
       }
 
@@ -393,7 +391,7 @@ namespace PrototypeDefense
     /// The string is passed to the screen that is exposed. Calling this on an empty stack throws,
     /// because Last() needs an element.
     /// </summary>
-    public static void PopScreen(string s)
+    public static void PopScreen(string s = "")
     {
       m_stkScreens.Remove(m_stkScreens.Last());
 
@@ -752,7 +750,7 @@ namespace PrototypeDefense
             StorageContainer savecontainer = device.OpenContainer("BattleBeat");
 
             // Create the path to the file 
-            string dataPath = Path.Combine(savecontainer.Path, "GameOptions.sav");
+            string dataPath = System.IO.Path.Combine(savecontainer.Path, "GameOptions.sav");
 
             // Open the file, creating it if necessary
             FileStream fs = File.Open(dataPath, FileMode.Create);
@@ -794,7 +792,7 @@ namespace PrototypeDefense
             // Open the save container
             StorageContainer container = device.OpenContainer("BattleBeat");
 
-            string dataPath = Path.Combine(container.Path, "GameOptions.sav");
+            string dataPath = System.IO.Path.Combine(container.Path, "GameOptions.sav");
             // Saving is allowed once a container opens, even if the file is missing or fails to
             // parse.
             m_bCanSave = true;

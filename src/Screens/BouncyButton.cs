@@ -53,12 +53,12 @@ namespace Screens
 
         #region Constructors
 
-        public BouncyButton(Vector2 pos, RenderSprite spr, string s, string s2, SelectFunc f, Vector2 escapeDirection) : base(pos)
+        public BouncyButton(Vector2 pos, RenderSprite spr, string s, string s2, SelectFunc f, Vector2 escapeDirection = default) : base(pos)
         {
             Initialize(pos, spr, s, s2, f, escapeDirection);
         }
 
-        public BouncyButton(Vector2 pos, RenderSprite spr, string s, SelectFunc f, Vector2 escapeDirection) : base(pos)
+        public BouncyButton(Vector2 pos, RenderSprite spr, string s, SelectFunc f, Vector2 escapeDirection = default) : base(pos)
         {
             Initialize(pos, spr, s, "", f, escapeDirection);
         }

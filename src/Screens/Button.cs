@@ -31,7 +31,7 @@ namespace Screens
         public abstract void Update(MathTools.TimeTracker gameTime);
         public abstract void Draw(MathTools.TimeTracker gameTime);
 
-        public abstract void Select(bool firstSelect);
+        public abstract void Select(bool firstSelect = false);
         public abstract void Deselect();
 
         public abstract void Enter(int index);

@@ -290,7 +290,7 @@ namespace Screens
 
             // Level number -100 marks a challenge run. FailScreen checks currentLevel > -100 and
             // uses it to hide the lower-difficulty option.
-            new GlobalEditorScreen(-100 /* challenge */, (m_ButtonManager[m_iColumnIndex].SelectedIndex + m_iColumnIndex*9), weaponTypes, "cutscenes/blank", "EnemySpawners/Normal/enemies20", "music/incompletech/Rocket", "music/Rocket", 0, true);
+            new GlobalEditorScreen(-100 /* challenge */, (m_ButtonManager[m_iColumnIndex].SelectedIndex + m_iColumnIndex*9), weaponTypes, "cutscenes/blank", "EnemySpawners/Normal/enemies20", "music/incompletech/Rocket", "music/Rocket", 0, true, 0, -100, false);
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Screens
     /// <summary>
     /// A yes/no popup confirming the lineup. It pops with "Confirm" or "Cancel".
     /// </summary>
-    public class ConfirmUnitScreen : Skeleton.Screen
+    public class ConfirmUnitScreen : Screen
     {
         RenderSprite m_spr;
         string text;

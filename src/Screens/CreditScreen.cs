@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Renderer;
 using PrototypeDefense;
-using ControlLibrary;
 #endregion
 
 namespace Screens

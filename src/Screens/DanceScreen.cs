@@ -15,7 +15,7 @@ namespace Screens
     /// Showcase screen that lines six outfits up along one row and makes them all dance together to
     /// the looping track.
     /// </summary>
-    public class DanceScreen : Skeleton.Screen
+    public class DanceScreen : Screen
     {
         private List<Skeleton.CharacterManager> m_characers;
         private RenderSprite m_bg;

@@ -27,13 +27,13 @@ namespace Screens
             m_bg.BlendAdditive = true;
         }
 
-        public override void Draw(Skeleton.TimeTracker gameTime)
+        public override void Draw(TimeTracker gameTime)
         {
             m_bg.Draw(gameTime);
             SceneRenderer.DrawString(fonts.Font12px, text, m_bg.Position - new Vector2(SceneRenderer.GetStringWidth(fonts.Font12px, text) / 2f, 70), Color.Black);
         }
 
-        public override void HandleInput(Skeleton.TimeTracker gameTime)
+        public override void HandleInput(TimeTracker gameTime)
         {
             if (ControlManager.PressedActivate(index) || ControlManager.PressedStart(index))
             {
@@ -43,7 +43,7 @@ namespace Screens
             }
         }
 
-        public override void Update(Skeleton.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
         }
     }

@@ -13,7 +13,7 @@ namespace Screens
     /// Lets the player pick one armor item for the next round. The result is passed back through
     /// PopScreen as the item index in string form.
     /// </summary>
-    public class ItemSelectScreen : Skeleton.Screen
+    public class ItemSelectScreen : Screen
     {
 
         ButtonManager m_ButtonManager;

@@ -11,7 +11,7 @@ namespace Screens
     /// <summary>
     /// Shows the logo for a set time, then fades it out and pops itself.
     /// </summary>
-    public class SplashScreen : Skeleton.Screen
+    public class SplashScreen : Screen
     {
         RenderSprite m_bg;
         int timer;

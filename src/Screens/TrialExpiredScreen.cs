@@ -44,19 +44,19 @@ namespace Screens
         {
             Game1.ShowPurchaseScreen(ControlManager.ActiveMenuIndex);
         }
-        public override void Draw(Skeleton.TimeTracker gameTime)
+        public override void Draw(TimeTracker gameTime)
         {
             m_backdrop.Draw(gameTime);
             m_buttonManager.Draw(gameTime);
         }
-        public override void HandleInput(Skeleton.TimeTracker gameTime)
+        public override void HandleInput(TimeTracker gameTime)
         {
             // Input is ignored for the first second so a press carried over from the previous
             // screen cannot pick a button.
             if(quickTimer >= 1000)
                 m_buttonManager.HandleInput(gameTime);
         }
-        public override void Update(Skeleton.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             if (quickTimer < 1000)
             {

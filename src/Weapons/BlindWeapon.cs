@@ -41,7 +41,7 @@ namespace Weapons
 
             float screenWidth = SceneRenderer.GetScreenDim().X;
 
-            Vector2 firerPos = firer.GetJointPosition((int)AllyUnit.jointPositions.END);
+            Vector2 firerPos = firer.GetJointPosition(23);
             foreach (EnemyUnit e in enemies)
             {
                 e.Damage(3, 3000);

@@ -50,7 +50,7 @@ namespace Weapons
             }
             // The beam reaches 600 px past the last enemy hit, or past the start if none was hit.
             float endLoc = curStart + 600;
-            Vector2 beamStart = firer.GetJointPosition((int)Unit.UnitJoints.Hand1);
+            Vector2 beamStart = firer.GetJointPosition(23);
             float depth = (((verticalIndex * 200) - 1700) + 52) / Game1.DepthDivisor;
             float jitter = SceneRenderer.GetRand(0, 100);
             int beamIndex = (int)Math.Floor(SceneRenderer.GetRand(0,4));

@@ -50,7 +50,7 @@ namespace Weapons
                     // by the 300 vertical gravity.
                     ParticleManager.GetParticle().Initialize(particleImg, au.Position, pos, 1000,
                         new Vector2(SceneRenderer.GetRand(-100f, 100f), -SceneRenderer.GetRand(100f, 400f)),
-                        true, Microsoft.Xna.Framework.Graphics.Color.White, Microsoft.Xna.Framework.Graphics.Color.White,
+                        true, Microsoft.Xna.Framework.Color.White, Microsoft.Xna.Framework.Color.White,
                         40f, 40f, false, new Vector2(0f, 300f));
                 }
             }

@@ -105,7 +105,7 @@ namespace Weapons
 
         public override void FireAction(AllyUnit firer, Vector2 startLoc, float groundHeight, int verticalIndex, float pitchMod, float scoreMod)
         {
-            Vector2 loc = firer.GetJointPosition((int)MechJoint.LEFT_ARM);
+            Vector2 loc = firer.GetJointPosition(23);
             SoundManager.AddSoundToPlay(launch, 0.3f, 0, verticalIndex * 50);
 
             // Each vertical lane adds 200 to the depth before dividing, so lane 0 is

@@ -86,7 +86,7 @@ namespace Weapons
                             float rot = VectorTools.GetAngleFromVector(vel);
                             Vector2 pos = new Vector2(e.Position.X, laserStart.Y);
                             ParticleManager.GetParticle().Initialize(particleImg, pos, -1,
-                                (int)SceneRenderer.GetRand(700f, 900f), vel, true, Microsoft.Xna.Framework.Graphics.Color.Red, Microsoft.Xna.Framework.Graphics.Color.Red, 30f, 30f, true, new Vector2(0, 100), rot, 0);
+                                (int)SceneRenderer.GetRand(700f, 900f), vel, true, Microsoft.Xna.Framework.Color.Red, Microsoft.Xna.Framework.Color.Red, 30f, 30f, true, new Vector2(0, 100), rot, 0);
                         }
                     }
                 }

@@ -3,9 +3,10 @@ using System.Linq;
 using Skeleton;
 using Microsoft.Xna.Framework;
 using Renderer;
-using PrototypeDefense.Player;
+using PrototypeDefense;
+using Player;
 
-namespace PrototypeDefense.Enemies
+namespace Enemies
 {
     //Artificial Intelligence!
     //this denotes one individual character on the field

@@ -4,10 +4,10 @@ using System.Linq;
 using Renderer;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using PrototypeDefense.Player;
+using Player;
 using Microsoft.Xna.Framework.Audio;
 
-namespace PrototypeDefense.Enemies
+namespace Enemies
 {
     //absolute meat sacks...they are a nuisance if not dealth with properly
     public class SelfBomber : EnemyUnit

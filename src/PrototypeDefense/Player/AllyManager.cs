@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PrototypeDefense.Player.Weapons;
+using Renderer;
+using Weapons;
 using Microsoft.Xna.Framework;
-using PrototypeDefense.Enemies;
-using PrototypeDefense.Rates;
-using PrototypeDefense.Screens;
+using Enemies;
+using Rates;
+using Screens;
 using Microsoft.Xna.Framework.Input;
 
-namespace PrototypeDefense.Player
+namespace Player
 {
     //denotes one line of characters
     //manages everything for 1 player...this is over-complicated and has too much going on.

@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework.Content;
+
+namespace Skeleton
+{
+    public static class CharacterResourceManager
+    {
+        public static void Initialize(ContentManager content) { }
+        public static Cutscene.Cutscene LoadCutscene(string name) { return new Cutscene.Cutscene(); }
+    }
+}
