@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Screens;
 using Xunit;
 
@@ -11,12 +12,16 @@ namespace PrototypeDefense.Tests
         {
             using (GameHarness h = new GameHarness())
             {
-                Assert.IsType<SplashScreen>(Game1.PeekScreen());
-                h.Frames(20);
+                Stopwatch clock = Stopwatch.StartNew();
                 Assert.IsType<SplashScreen>(Game1.PeekScreen());
 
-                h.Frames(300);
+                while (Game1.PeekScreen() is SplashScreen && clock.ElapsedMilliseconds < 20000)
+                {
+                    h.Frames(1);
+                }
+
                 Assert.IsType<StartScreen>(Game1.PeekScreen());
+                Assert.True(clock.ElapsedMilliseconds >= 2000);
             }
         }
     }
