@@ -84,10 +84,14 @@ namespace PrototypeDefense.Tests
             {
                 Assert.Equal(new Vector2(640, 360), SceneRenderer.GetCameraPosition());
                 SceneRenderer.MoveCamera(new Vector2(840, 360), 1000, 2f);
-                h.Frames(5);
+                h.Frames(1);
                 Assert.InRange(SceneRenderer.GetCameraPosition().X, 641f, 839f);
                 Assert.InRange(SceneRenderer.GetCameraZoom(), 1.01f, 1.99f);
-                h.Frames(90);
+                System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < 1500)
+                {
+                    h.Frames(1);
+                }
                 Assert.Equal(new Vector2(840, 360), SceneRenderer.GetCameraPosition());
                 Assert.Equal(2f, SceneRenderer.GetCameraZoom());
             }
