@@ -5,6 +5,14 @@ namespace Skeleton
     public static class CharacterResourceManager
     {
         public static void Initialize(ContentManager content) { }
-        public static Cutscene.Cutscene LoadCutscene(string name) { return new Cutscene.Cutscene(); }
+
+        /// <summary>
+        /// Loads the cutscene file "name" (Content/name.xml, a Cutscene.CutsceneData) and starts it
+        /// from time 0.
+        /// </summary>
+        public static Cutscene.Cutscene LoadCutscene(string name)
+        {
+            return new Cutscene.Cutscene(Renderer.SceneRenderer.GetContentManager().Load<Cutscene.CutsceneData>(name));
+        }
     }
 }
