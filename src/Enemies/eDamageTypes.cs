@@ -1,14 +1,14 @@
 namespace Enemies
 {
     /// <summary>
-    /// The damage types EnemyUnit.Damage takes: health, knock-back, slow (ms) and blind (ms).
+    /// EnemyUnit.Damage types: 0 takes health, 1 knocks back to an X (BaddieSpawner cancels it),
+    /// 2 slows for a number of ms. Type 3, blinding, is passed as a bare number.
     /// </summary>
     public enum eDamageTypes
     {
         DAMAGE_NORMAL = 0,
         DAMAGE_EXPLOSION = 1,
-        DAMAGE_STICKY = 2,
-        DAMAGE_BLIND = 3
+        DAMAGE_STICKY = 2
     }
 
     /// <summary>
@@ -16,7 +16,7 @@ namespace Enemies
     /// </summary>
     public static class UnitAnimation
     {
-        public const int Walk = 1, Attack = 2, Death = 3;
+        public const int Walk = 1, Attack = 2;
     }
 }
 
@@ -24,7 +24,6 @@ namespace WorldAction
 {
     public enum animType
     {
-        Idle = 0,
         Walk = 1,
         Attack = 2,
         Death = 3

@@ -77,7 +77,7 @@ namespace Rates
                     m_iTime += m_iLoopStartTime;
 
                     // Skips any patterns that end before the wrapped time.
-                    while (m_iTime > m_endTimes[m_iIndex])
+                    while (m_iIndex < m_endTimes.Count - 1 && m_iTime > m_endTimes[m_iIndex])
                         m_iIndex++;
                 }
             }
