@@ -130,7 +130,7 @@ namespace Screens
         {
             SetEscape();
 
-            m_bIsEntering = true;
+            m_bIsEntering = m_vEscape != Vector2.Zero;
             // Vertical slides are staggered 400 ms per index and horizontal ones 100 ms, so
             // buttons enter one after another.
             if (m_vEscapeGoal.Y != 0)
