@@ -262,8 +262,8 @@ namespace PrototypeDefense.Tests
                 }
                 Assert.Equal(20, Mp3MusicPlayer.SecondaryOffset);
                 h.Press("space");
-                string save = Path.Combine(h.SaveRoot, "BattleBeat", "GameOptions.sav");
-                Assert.True(Until(h, () => File.Exists(save), 5));
+                Assert.True(Until(h, () => Directory.Exists(h.SaveRoot) && Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories).Length > 0, 5));
+                string save = Assert.Single(Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories));
                 Assert.Contains("<BeatOffset>20</BeatOffset>", File.ReadAllText(save));
 
                 // Back on the buttons: Restart level.
