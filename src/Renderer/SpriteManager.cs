@@ -40,30 +40,22 @@ namespace Renderer
         }
 
         private static ContentManager sm_content;
-        private static Dictionary<string, Texture2D> sm_textures = new Dictionary<string, Texture2D>();
         private static List<QueuedSprite> sm_lSprites = new List<QueuedSprite>();
         private static List<QueuedString> sm_lStrings = new List<QueuedString>();
 
         public static void Initialize(GraphicsDevice device, ContentManager content)
         {
             sm_content = content;
-            sm_textures.Clear();
             sm_lSprites.Clear();
             sm_lStrings.Clear();
         }
 
         /// <summary>
-        /// The texture of that asset name, loaded through the ContentManager the first time.
+        /// The texture of that asset name; the ContentManager loads each name once.
         /// </summary>
         private static Texture2D GetTexture(string name)
         {
-            Texture2D texture;
-            if (!sm_textures.TryGetValue(name, out texture))
-            {
-                texture = sm_content.Load<Texture2D>(name);
-                sm_textures[name] = texture;
-            }
-            return texture;
+            return sm_content.Load<Texture2D>(name);
         }
 
         public static RenderSprite GetSprite(string name)

@@ -153,20 +153,7 @@ namespace Skeleton
         public void Draw(TimeTracker gameTime)
         {
             RecalcPos();
-            foreach (Joint joint in m_lJoints)
-            {
-                if (joint.m_sprite != null)
-                {
-                    joint.m_sprite.GetSprite().Draw(gameTime);
-                }
-            }
-            foreach (List<CharacterManager> children in m_dChildren.Values)
-            {
-                foreach (CharacterManager child in children)
-                {
-                    child.Draw(gameTime);
-                }
-            }
+            QueueParts(gameTime);
         }
 
         public Joint GetJoint(int i) { return m_dJoints[i]; }
@@ -195,13 +182,43 @@ namespace Skeleton
         public string GetResourceFilename() { return m_sOutfit; }
 
         /// <summary>
-        /// Update and DrawUpdater may both run in one frame; the clock moves once per frame.
+        /// Queues the parts as the last RecalcPos placed them, then the child skeletons' parts.
+        /// </summary>
+        private void QueueParts(TimeTracker gameTime)
+        {
+            foreach (Joint joint in m_lJoints)
+            {
+                if (joint.m_sprite != null)
+                {
+                    joint.m_sprite.GetSprite().Draw(gameTime);
+                }
+            }
+            foreach (List<CharacterManager> children in m_dChildren.Values)
+            {
+                foreach (CharacterManager child in children)
+                {
+                    child.QueueParts(gameTime);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Update and DrawUpdater may both run in one frame; the clock moves once per frame. The
+        /// children are placed by this character's RecalcPos.
         /// </summary>
         private void Advance(TimeTracker gameTime)
         {
+            if (AdvanceClock(gameTime))
+            {
+                RecalcPos();
+            }
+        }
+
+        private bool AdvanceClock(TimeTracker gameTime)
+        {
             if (gameTime.GameTime.TotalGameTime == m_tsLastFrame)
             {
-                return;
+                return false;
             }
             m_tsLastFrame = gameTime.GameTime.TotalGameTime;
             m_fAnimTime += gameTime.ElapsedMilli * AnimSpeed;
@@ -210,10 +227,10 @@ namespace Skeleton
             {
                 foreach (CharacterManager child in children)
                 {
-                    child.Advance(gameTime);
+                    child.AdvanceClock(gameTime);
                 }
             }
-            RecalcPos();
+            return true;
         }
 
         /// <summary>
