@@ -183,7 +183,7 @@ namespace Screens
 
             int start = m_iActiveSelection;
 
-            // If every button is disabled, this loop never ends.
+            // If every button is disabled, the loop stops when it comes back to the start.
             do
             {
                 m_iActiveSelection++;
@@ -191,7 +191,7 @@ namespace Screens
                 {
                     m_iActiveSelection = 0;
                 }
-            } while (m_buttons[m_iActiveSelection].Disabled);
+            } while (m_buttons[m_iActiveSelection].Disabled && m_iActiveSelection != start);
 
 
             // A selection that came back to the same button, with only one enabled, is left
@@ -214,7 +214,7 @@ namespace Screens
                 {
                     m_iActiveSelection = m_buttons.Count() - 1;
                 }
-            } while (m_buttons[m_iActiveSelection].Disabled);
+            } while (m_buttons[m_iActiveSelection].Disabled && m_iActiveSelection != start);
 
             if (start != m_iActiveSelection)
             {

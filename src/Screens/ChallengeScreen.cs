@@ -110,9 +110,7 @@ namespace Screens
                 m_accessibleLevels.Add(false);
             else
                 m_accessibleLevels.Add(true);
-            // This button is given StartRound directly, not selectFuncTemp, so challenge 1 starts
-            // even when it is drawn gray.
-            m_ButtonManager[0].AddButton(new BouncyButton(new Vector2(150, 150), spriteToUse, "CHALLENGE " + 1, StartRound));
+            m_ButtonManager[0].AddButton(new BouncyButton(new Vector2(150, 150), spriteToUse, "CHALLENGE " + 1, selectFuncTemp));
 
 
             // 0 / 9 * 9 + 4 = 4, so the loop below adds challenges 2 to 5. Higher indices would

@@ -122,9 +122,9 @@ namespace Screens
                     ++numDraws;
                 }
             }
-            // With no counted presses numDraws is zero and the float division gives NaN, which is
-            // then drawn as text.
-            distAvg /= numDraws;
+            // With no counted presses the average is shown as 0.
+            if (numDraws > 0)
+                distAvg /= numDraws;
             SceneRenderer.DrawString(fonts.Clean, distAvg.ToString(), SceneRenderer.GetScreenDim() / 2, Color.White);
 		}
 

@@ -314,6 +314,7 @@ namespace Screens
             if (Game1.GetCurrentLevel() > 0)
             {
                 m_bConfirming = true;
+                waitTime = 500;
             }
             else
             {

@@ -173,11 +173,11 @@ namespace Screens
 					if (m_iModeIndex >= m_lEnemyManagers.Count() - 1 || time <= 0)
 					{
 						m_allyManager.ResetAnims();
-						if (time <= 0)//if time has run out - check whether enough targets were hit
+						// Only while this is the top screen: a FailScreen above keeps updating it,
+						// and no second result may be pushed over that one.
+						if (time <= 0 && Game1.PeekScreen() == this)//if time has run out - check whether enough targets were hit
 						{
-							// m_bEndingLevel stops a new FailScreen being pushed every frame after
-							// time runs out.
-							if (m_iNeededScore > m_iTargetsHit && !m_bEndingLevel)
+							if (m_iNeededScore > m_iTargetsHit)
 							{
 								m_bEndingLevel = true;
 								new FailScreen(m_iLevelNum, m_bIsLatest);

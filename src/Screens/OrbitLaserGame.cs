@@ -226,11 +226,12 @@ namespace Screens
                 if (m_iModeIndex >= m_lEnemyManagers.Count() - 1 || timeLeft <= 0)
                 {
                     m_allyManager.ResetAnims();
-                    if (timeLeft <= 0)
+                    // Only while this is the top screen: a FailScreen above keeps updating it, and
+                    // no second result may be pushed over that one.
+                    if (timeLeft <= 0 && PrototypeDefense.Game1.PeekScreen() == this)
                     {
-                        // m_bEndingLevel keeps the fail screen from being pushed again on later
-                        // frames. Reaching the needed score leads to the award instead.
-                        if (m_iNeededScore > m_iTargetsHit && !m_bEndingLevel)
+                        // Reaching the needed score leads to the award instead.
+                        if (m_iNeededScore > m_iTargetsHit)
                         {
                             m_bEndingLevel = true;
                             new FailScreen(m_iLevelNum, m_bLatestLevel);

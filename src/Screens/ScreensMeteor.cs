@@ -318,9 +318,9 @@ namespace Screens
                     m_iScore++;
                     scoreString = m_iScore.ToString();
                 }
-                // A meteor can be added to removeList twice if it is destroyed and off-screen in
-                // the same frame.
-                if (m.Position.Y > SceneRenderer.GetScreenDim().Y + m.Size / 2)
+                // A destroyed meteor is already on removeList, so passing the bottom edge in the
+                // same frame does not add it twice.
+                else if (m.Position.Y > SceneRenderer.GetScreenDim().Y + m.Size / 2)
                 {
                     removeList.Add(m);
                 }

@@ -141,6 +141,19 @@ namespace PrototypeDefense.Tests
         }
 
         [Fact]
+        public void ALockedChallengeDoesNotStart()
+        {
+            using (GameHarness h = AtMenu())
+            {
+                ChallengeScreen challenges = new ChallengeScreen();
+                h.Frames(60);
+                h.Press("space");
+                h.Frames(30);
+                Assert.Same(challenges, Game1.PeekScreen());
+            }
+        }
+
+        [Fact]
         public void ChangeControllerReturnsToTheTitle()
         {
             using (GameHarness h = AtMenu())

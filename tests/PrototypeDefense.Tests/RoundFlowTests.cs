@@ -383,6 +383,19 @@ namespace PrototypeDefense.Tests
                 h.Press("space");
                 game = Top(h, nameof(MeteorGame), game);
 
+                // Destroyed as it passes the bottom edge, it goes back to the pool once.
+                Meteor falling = Get<List<Meteor>>(game, "m_lActiveMeteors").First();
+                foreach (RenderSprite layer in Get<List<RenderSprite>>(falling, "layerImages"))
+                {
+                    layer.Position = new Microsoft.Xna.Framework.Vector2(layer.Position.X, 2000);
+                }
+                while (!falling.IsDestroyed())
+                {
+                    falling.DestroyOuterLayer();
+                }
+                h.Frames(1);
+                Assert.Single(Get<List<Meteor>>(game, "m_lMeteorQueue"), m => m == falling);
+
                 Field(game, "m_iScore").SetValue(game, 29);
                 Meteor meteor = Get<List<Meteor>>(game, "m_lActiveMeteors").OrderBy(m => m.Position.Y).First();
                 Func<string> colour = () => (meteor.VisibleColorIndex() + 1).ToString();
@@ -431,6 +444,25 @@ namespace PrototypeDefense.Tests
                 Field(game, "dist").SetValue(game, 15000f);
                 Mp3MusicPlayer.SecondaryOffset = PastTheEnd;
                 Top(h, nameof(AwardScreen));
+            }
+        }
+
+        [Fact]
+        public void TheOtherTwoMinigamesShowOnlyTheFailScreenWhenTimeRunsOutShortOfTheScore()
+        {
+            using (GameHarness h = Keyboard())
+            {
+                new MineFieldGame(1, "cutscenes/blank", "music/audionaughtix/techtalk", "music/techtalk", 0, true, false, 5);
+                Mp3MusicPlayer.SecondaryOffset = PastTheEnd;
+                Screen fail = Top(h, nameof(FailScreen));
+                h.Frames(5);
+                Assert.Same(fail, Game1.PeekScreen());
+                Game1.PopScreen("Exit");
+
+                new OrbitLaserGame(1, "cutscenes/blank", "music/audionaughtix/techtalk", "music/techtalk", 0, true, false, 5);
+                fail = Top(h, nameof(FailScreen), fail);
+                h.Frames(5);
+                Assert.Same(fail, Game1.PeekScreen());
             }
         }
 
