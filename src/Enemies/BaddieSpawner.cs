@@ -114,7 +114,7 @@ namespace Enemies
 				{
 					// First frame after the walk: restTimer becomes nonzero, which keeps later
 					// frames out of the walk branch.
-					if(runTimer > 500)
+					if(runTimer >= 500)
 					{
 						restTimer += gameTime.ElapsedMilli;
 						runTimer = 0;

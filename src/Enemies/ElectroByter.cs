@@ -144,7 +144,7 @@ namespace Enemies {
                             // When the target is too close for both caps, only the end parts are
                             // drawn. The start part is shrunk, with the total length kept at least
                             // 130 so the start part keeps at least 8 width.
-                            float len = (xDest - start.X) / .5559211f;
+                            float len = (start.X - xDest) / .5559211f;
                             if (len < 130)
                                 len = 130;
                             float len0 = len - 122;

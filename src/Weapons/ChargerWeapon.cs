@@ -44,6 +44,7 @@ namespace Weapons
                 // division by zero.
                 e.Damage(0, m_fChargeUp / enemies.Count);
             }
+            m_fChargeUp = 0;
             Vector2 loc = firer.Position + new Vector2(100, -300);
 
             for (int j = 0; j < 20; j++)
@@ -57,8 +58,8 @@ namespace Weapons
                                                                  new Vector2(0, 0));
             }
             
-            // The charge is cleared only when this 100 ms cooldown runs out, so charging restarts
-            // from zero after each shot.
+            // The charge is spent by the shot, and charging restarts from zero once this 100 ms
+            // cooldown runs out.
             m_iCoolTime = 100;
         }
 

@@ -77,9 +77,7 @@ namespace Weapons
                         float amount = damage * (1 - (e.Position - p.Position).Length() / radius);
 
                         float ret = e.Damage(0, amount);
-                        // totalScore accumulates over the shells processed so far this update, so
-                        // it scales the registered damage by the sum of their ScoreMods.
-                        Game1.RegisterDamage(ret * totalScore);
+                        Game1.RegisterDamage(ret * p.ScoreMod);
                     }
                     allunits.Clear();
                 }

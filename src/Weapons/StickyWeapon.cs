@@ -48,6 +48,7 @@ namespace Weapons
 			removeList.Clear();
 			allunits.Clear();
 			float strongestPitch = 0;
+			int iAttachedCount = 0;
 			// Removals are deferred to removeList so indices into both parallel lists stay aligned
 			// during the loop.
 			for (int a = 0; a < m_projectiles.Count; a++)
@@ -102,6 +103,7 @@ namespace Weapons
 				if (attached)
 				{
 					strongestPitch += projectile.ScoreMod;
+					iAttachedCount++;
 
 					for(int i=0; i < 10; i++)
 					{
@@ -122,10 +124,9 @@ namespace Weapons
 					}
 				}//////////////////////////////PROJECTILE STICK END///////////////////////////////
 			}
-			// Averages the score modifier over removed charges; timed-out ones add 0 to the sum
-			// but count here, lowering the average. With nothing removed this is 0/0 and gives
-			// NaN.
-			strongestPitch /= removeList.Count;
+			// Averages the score modifier over the charges that stuck this frame. With none it is
+			// 0/0, but then no unit is damaged below.
+			strongestPitch /= iAttachedCount;
 
 			foreach (EnemyUnit eu in allunits)
 			{

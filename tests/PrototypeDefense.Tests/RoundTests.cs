@@ -9,6 +9,7 @@ using Player;
 using Rates;
 using Renderer;
 using Screens;
+using Weapons;
 using Xunit;
 
 namespace PrototypeDefense.Tests
@@ -248,6 +249,50 @@ namespace PrototypeDefense.Tests
 
                 alien.Damage((int)eDamageTypes.DAMAGE_NORMAL, 1000);
                 Assert.False(alien.Alive);
+            }
+        }
+
+        [Fact]
+        public void ASpawnerWalksAgainAfterEachRest()
+        {
+            using (new GameHarness())
+            {
+                EnemyManager enemies = Enemies((10, 7, 2));
+                Tick(enemies, 20);
+                EnemyUnit spawner = enemies.AllEnemies(2).Single();
+                // With the spawn frame's 20 ms, five 96 ms frames end a 500 ms walk exactly.
+                for (int i = 0; i < 20; i++)
+                {
+                    Tick(enemies, 96);
+                }
+                float x = spawner.Position.X;
+                for (int i = 0; i < 20; i++)
+                {
+                    Tick(enemies, 100);
+                }
+                Assert.True(spawner.Position.X < x);
+            }
+        }
+
+        [Fact]
+        public void AChargerSpendsItsWholeChargeOnOneShot()
+        {
+            using (new GameHarness())
+            {
+                Game1.SetDifficulty(1);
+                EnemyManager enemies = Enemies((10, 2, 2));
+                Tick(enemies, 20);
+                EnemyUnit alien = enemies.AllEnemies(2).Single();
+                ChargerWeapon charger = new ChargerWeapon(enemies, 0);
+                AllyUnit firer = new AllyUnit(0, 2, 100, "outfits/allies/laser/outfit", 0);
+                m_time.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(60)));
+                charger.UpdateWeapon(m_time);
+                charger.Fire(firer, firer.Position, 0, 2, 1, 1);
+                Assert.True(alien.Alive);
+                // Again within the 100 ms cooldown, which its 1 ms recharge allows.
+                charger.UpdateWeapon(m_time);
+                charger.Fire(firer, firer.Position, 0, 2, 1, 1);
+                Assert.True(alien.Alive);
             }
         }
 
