@@ -73,6 +73,7 @@ namespace MusicPlayer
         public void Play(int preOffsetTime)
         {
             m_iCurTime = 0;
+            m_iIndex = 0;
             m_bPlay = true;
             Iterate(preOffsetTime);
         }
@@ -95,13 +96,14 @@ namespace MusicPlayer
             }
             if (m_iCurTime > m_iEndTime)
             {
-                // Time that overshoots the end carries into the next loop. With EndTime 1000 and a
-                // current time of 1030, the next pass starts at 30.
+                // Time that overshoots the end carries into the next loop, which starts at the loop
+                // point. With EndTime 1000, loop point 200 and a current time of 1030, the next
+                // pass starts at 230, after the tones before the loop point.
                 int offsetTime = m_iCurTime - m_iEndTime;
-                m_iCurTime = 0;
-                m_iIndex = 0;
+                m_iCurTime = m_iLoopPoint;
+                m_iIndex = m_PlayPoint.Count(p => p < m_iLoopPoint);
 
-                // This recursion is unbounded when EndTime is 0 or negative.
+                // This recursion is unbounded when EndTime is not above the loop point.
                 Iterate(offsetTime);
             }
         }
