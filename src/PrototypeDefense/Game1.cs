@@ -177,12 +177,12 @@ namespace PrototypeDefense
       viewMatrix = Matrix.CreateLookAt(new Vector3(0.0f, 0.0f, 1f), Vector3.Zero, Vector3.Up);
 
       // This is the viewport height in 1280-wide units. At 1280x720 it gives 720 with the rect
-      // starting at y 0. At 640x480 it gives 960, so the rect starts at y -240 to keep the scene
-      // centred vertically.
+      // starting at y 0. At 640x480 it gives 960, so the rect starts at y -120 to keep the
+      // 720-high scene centred vertically.
       float scaleHtoW = ((float)1280.0f / GraphicsDevice.Viewport.Width) * GraphicsDevice.Viewport.Height;
       // Bottom is passed before Top in the projection, so y grows downward like screen
       // coordinates.
-      projectionRect = new Rectangle(0, (int)((GraphicsDevice.Viewport.Height - scaleHtoW) / 2f), 1280, (int)scaleHtoW);
+      projectionRect = new Rectangle(0, (int)((720 - scaleHtoW) / 2f), 1280, (int)scaleHtoW);
 
       //Create a projection matrix - i.e. set up how the camera sees the world
       projectionMatrix = Matrix.CreateOrthographicOffCenter(projectionRect.Left,
@@ -747,13 +747,13 @@ namespace PrototypeDefense
             options.TimePlayed = m_iTimePlayed;
 
             //Open the Container
-            StorageContainer savecontainer = device.OpenContainer("BattleBeat");
+            using StorageContainer savecontainer = device.OpenContainer("BattleBeat");
 
             // Create the path to the file 
             string dataPath = System.IO.Path.Combine(savecontainer.Path, "GameOptions.sav");
 
             // Open the file, creating it if necessary
-            FileStream fs = File.Open(dataPath, FileMode.Create);
+            using FileStream fs = File.Open(dataPath, FileMode.Create);
 
             XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
 
@@ -790,7 +790,7 @@ namespace PrototypeDefense
           try
           {
             // Open the save container
-            StorageContainer container = device.OpenContainer("BattleBeat");
+            using StorageContainer container = device.OpenContainer("BattleBeat");
 
             string dataPath = System.IO.Path.Combine(container.Path, "GameOptions.sav");
             // Saving is allowed once a container opens, even if the file is missing or fails to
@@ -800,7 +800,7 @@ namespace PrototypeDefense
             if (File.Exists(dataPath) && !IsTrial())
             {
               //ContainterInfo file exists - open the file
-              FileStream fs = File.Open(dataPath, FileMode.Open);
+              using FileStream fs = File.Open(dataPath, FileMode.Open);
 
               optionSet options = new optionSet();
 
