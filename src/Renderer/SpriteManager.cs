@@ -58,14 +58,20 @@ namespace Renderer
             return sm_content.Load<Texture2D>(name);
         }
 
+        /// <summary>
+        /// A sprite with no depth given goes in front (depth 1): the dialogs' buttons made this
+        /// way sit over their 0.9 backing, as the 0.999 ones of the others do.
+        /// </summary>
         public static RenderSprite GetSprite(string name)
         {
-            return new RenderSprite(GetImage(name));
+            RenderSprite spr = new RenderSprite(GetImage(name));
+            spr.Depth = 1;
+            return spr;
         }
 
         public static RenderSprite GetSprite(string name, Vector2 centre, float depth)
         {
-            RenderSprite spr = GetSprite(name);
+            RenderSprite spr = new RenderSprite(GetImage(name));
             spr.Position = centre;
             spr.Depth = depth;
             return spr;
