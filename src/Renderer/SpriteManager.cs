@@ -71,7 +71,7 @@ namespace Renderer
 
         public static RenderSprite GetSprite(string name, Vector2 centre, float depth)
         {
-            RenderSprite spr = new RenderSprite(GetImage(name));
+            RenderSprite spr = GetSprite(name);
             spr.Position = centre;
             spr.Depth = depth;
             return spr;
