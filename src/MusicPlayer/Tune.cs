@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Audio;
 
-using SoundClass = Microsoft.Xna.Framework.Audio.SoundEffect;
 using ImportData;
 using Renderer;
 
@@ -54,7 +53,7 @@ namespace MusicPlayer
                 m_PlayPoint.Add(time);
             }
 
-            SoundClass newSound;
+            SoundEffect newSound;
             foreach (MusicToneImportData tonedata in data.Tones)
             {
                // Tone numbers in the import data start at zero, but the asset names start at one:
