@@ -77,16 +77,16 @@ namespace MusicPlayer
             Iterate(preOffsetTime);
         }
 
-        public void Update(int elpasedMilli)
+        public void Update(int elapsedMilli)
         {
             if (m_bPlay)
             {
-                Iterate(elpasedMilli);
+                Iterate(elapsedMilli);
             }
         }
-        public void Iterate(int elpasedMilli)
+        public void Iterate(int elapsedMilli)
         {
-            m_iCurTime += elpasedMilli;
+            m_iCurTime += elapsedMilli;
             // The comparison is strict, so a tone at time 0 only fires once some time has elapsed.
             while (m_iIndex < m_PlayPoint.Count() && m_PlayPoint[m_iIndex] < m_iCurTime)
             {
