@@ -71,7 +71,7 @@ namespace MusicPlayer
                 ++m_iIndex;
             }
 
-            Update((offset - startPoint));
+            Update(offset - startPoint);
         }
 
         public void AddTune(Tune t, int startTime, int duration)
