@@ -39,19 +39,19 @@ namespace MusicPlayer
             m_tuneDuration = new List<int>();
             m_iIndex = 0;
 
-            foreach (int i in data.Durations)
+            foreach (int duration in data.Durations)
             {
-                m_tuneDuration.Add(i);
+                m_tuneDuration.Add(duration);
             }
 
-            foreach (int i in data.StartTimes)
+            foreach (int startTime in data.StartTimes)
             {
-                m_tuneStartTime.Add(i);
+                m_tuneStartTime.Add(startTime);
             }
 
-            foreach (var i in data.Tunes)
+            foreach (var tuneData in data.Tunes)
             {
-                m_tunes.Add(new Tune(i));
+                m_tunes.Add(new Tune(tuneData));
             }
         }
 
