@@ -43,7 +43,7 @@ namespace PrototypeDefense
     /// </summary>
     private static List<Screen> m_stkScreens;
 
-    private static BasicEffect b;
+    private static BasicEffect basicEffect;
     private VertexDeclaration positionColorVertexDeclaration;
     private Matrix worldMatrix;
     private Matrix viewMatrix;
@@ -168,7 +168,7 @@ namespace PrototypeDefense
       // Set up a new basic effect, and enable vertex colors.
       positionColorVertexDeclaration = VertexPositionColor.VertexDeclaration;
 
-      b = new BasicEffect(graphics.GraphicsDevice)
+      basicEffect = new BasicEffect(graphics.GraphicsDevice)
       {
           VertexColorEnabled = true
       };
@@ -199,9 +199,9 @@ namespace PrototypeDefense
       worldMatrix = Matrix.CreateTranslation(0, 0, -1f);
 
       // Set up the required matrices.
-      b.World = worldMatrix;
-      b.View = viewMatrix;
-      b.Projection = projectionMatrix;
+      basicEffect.World = worldMatrix;
+      basicEffect.View = viewMatrix;
+      basicEffect.Projection = projectionMatrix;
       m_stkScreens = new List<Screen>();
 
 
@@ -220,7 +220,7 @@ namespace PrototypeDefense
       MediaPlayer.IsRepeating = false;
 
       spriteBatch = new SpriteBatch(GraphicsDevice);
-      Renderer.SceneRenderer.SetGraphicsDevice(GraphicsDevice, b, spriteBatch, this.Content);
+      Renderer.SceneRenderer.SetGraphicsDevice(GraphicsDevice, basicEffect, spriteBatch, this.Content);
       Renderer.SpriteManager.Initialize(GraphicsDevice, this.Content);
       SoundManager.Initialize(this.Content);
       Skeleton.CharacterResourceManager.Initialize(this.Content);
