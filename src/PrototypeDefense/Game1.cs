@@ -179,7 +179,7 @@ namespace PrototypeDefense
       // This is the viewport height in 1280-wide units. At 1280x720 it gives 720 with the rect
       // starting at y 0. At 640x480 it gives 960, so the rect starts at y -120 to keep the
       // 720-high scene centred vertically.
-      float scaleHtoW = ((float)1280.0f / GraphicsDevice.Viewport.Width) * GraphicsDevice.Viewport.Height;
+      float scaleHtoW = (1280.0f / GraphicsDevice.Viewport.Width) * GraphicsDevice.Viewport.Height;
       // Bottom is passed before Top in the projection, so y grows downward like screen
       // coordinates.
       projectionRect = new Rectangle(0, (int)((720 - scaleHtoW) / 2f), 1280, (int)scaleHtoW);
