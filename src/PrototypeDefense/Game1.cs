@@ -336,7 +336,6 @@ namespace PrototypeDefense
 
       SceneRenderer.IniFrame(false);
 
-      Effect e = SceneRenderer.GetEffect();
       // Parents are drawn from the nearest one downward, and the top screen is drawn last.
       int index = m_stkScreens.Count - 1;
       while (m_stkScreens[index].DrawParent)
