@@ -95,7 +95,7 @@ namespace PrototypeDefense
     static bool m_bExit = false;
     static int m_iLoseCount = 0;
     private static List<int> m_itemCounts;
-    private static int m_iDifficulty = 0;
+    private static int m_iDifficulty = DIFFICULTY_EASY;
 
     private static bool[] m_trophies;
     private static bool[] m_challengesWon;
@@ -121,7 +121,7 @@ namespace PrototypeDefense
       m_levelsWon = new int[10];
       ResetLevelsWon();
 
-      m_iDifficulty = 0;
+      m_iDifficulty = DIFFICULTY_EASY;
 
       m_iLoseCount = 0;
 
@@ -908,7 +908,7 @@ namespace PrototypeDefense
       m_itemCounts[3] = 0;
       m_itemCounts[4] = 0;
 
-      SetDifficulty(0);
+      SetDifficulty(DIFFICULTY_EASY);
 
       m_bMessageDisplayed = false;
       // For a value spread evenly over 0 to 1, this picks 8, 15 or 25 minutes about 50%, 30% and
