@@ -42,7 +42,7 @@ namespace Rates
 
         public RateManager(Song s)
         {
-            if (ControlManager.ControllerType() == 1)
+            if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 m_iForgiveness = 100;
             }
@@ -65,7 +65,7 @@ namespace Rates
 
         public RateManager(ImportData.RateImportData data)
         {
-            if (ControlManager.ControllerType() == 1)
+            if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 m_iForgiveness = 160;
             }
