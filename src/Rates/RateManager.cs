@@ -74,16 +74,16 @@ namespace Rates
 
             m_rateTrack.LoopTime = data.LoopStart;
 
-            List<int> temp = new List<int>();
+            List<int> beatTimes = new List<int>();
 
             for (int i = 0; i < data.Patterns.Count(); i++)
             {
-                temp.Clear();
-                foreach (ImportData.RateBeatImportData obj in data.Patterns[i])
+                beatTimes.Clear();
+                foreach (ImportData.RateBeatImportData beat in data.Patterns[i])
                 {
-                    temp.Add(obj.Time);
+                    beatTimes.Add(beat.Time);
                 }
-                    m_rateTrack.AddPattern(new RatePattern(temp), data.EndTimes[i]);
+                    m_rateTrack.AddPattern(new RatePattern(beatTimes), data.EndTimes[i]);
             }
 
 
@@ -181,9 +181,9 @@ namespace Rates
         /// </summary>
         public bool JustPassed(float proportionalPos)
         {
-            float cp = (TransitionTime - m_iNewZeroTime) * proportionalPos;
-            if (m_iLastTimer - m_iNewZeroTime <= cp &&
-                m_iCurTimer - m_iNewZeroTime > cp)
+            float crossPoint = (TransitionTime - m_iNewZeroTime) * proportionalPos;
+            if (m_iLastTimer - m_iNewZeroTime <= crossPoint &&
+                m_iCurTimer - m_iNewZeroTime > crossPoint)
                 return true;
             return false;
         }
