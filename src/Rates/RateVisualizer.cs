@@ -49,11 +49,11 @@ namespace Rates
 
             // Depths are divided by Game1.DepthDivisor so the outer marks (-600) and inner marks
             // (-550) keep a fixed ordering relative to each other.
-            float outerPos = -600 / PrototypeDefense.Game1.DepthDivisor;
-            float innerPos = -550 / PrototypeDefense.Game1.DepthDivisor;
+            float outerDepth = -600 / PrototypeDefense.Game1.DepthDivisor;
+            float innerDepth = -550 / PrototypeDefense.Game1.DepthDivisor;
             for (int i = 0; i < maxNumToDraw; i++)
             {
-                m_sprLeft.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), outerPos));
+                m_sprLeft.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), outerDepth));
                 // Starting offset is only a placeholder until the first Draw; Draw recomputes
                 // every position from the manager's timing each frame.
                 m_sprLeft.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
@@ -62,21 +62,21 @@ namespace Rates
                 m_sprLeft.Last().Color = Color.Cyan;
                 m_sprLeft.Last().Alpha = 0;
 
-                m_sprLeft2.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), innerPos));
+                m_sprLeft2.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), innerDepth));
                 m_sprLeft2.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
                     new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
                 m_sprLeft2.Last().WidthScale = widthSpr * 0.6f;
                 m_sprLeft2.Last().Color = Color.White;
                 m_sprLeft2.Last().Alpha = 0;
 
-                m_sprRight.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), outerPos));
+                m_sprRight.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), outerDepth));
                 m_sprRight.Last().Position = m_vStartPosition + manager.TransitionTime / 1000.0f *
                     new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
                 m_sprRight.Last().WidthScale = widthSpr;
                 m_sprRight.Last().Color = Color.Cyan;
                 m_sprRight.Last().Alpha = 0;
 
-                m_sprRight2.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), innerPos));
+                m_sprRight2.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), innerDepth));
                 // The inner right mark is placed on the left side here, but Draw moves it to the
                 // right before it is ever drawn.
                 m_sprRight2.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
@@ -213,16 +213,16 @@ namespace Rates
             {
 
                 // A negative time means there is no beat at this index, and the slot is skipped.
-                int timeToTarget = m_manager.TransitionToIndex(i);
+                int beatTime = m_manager.TransitionToIndex(i);
 
 
 
-                if (timeToTarget >= 0)
+                if (beatTime >= 0)
                 {
                     float scale = 2400;
                     // Signed distance in milliseconds from the current time to the beat; zero puts
                     // the mark on the target.
-                    int timeDelta = timeToTarget - m_manager.CurTimer;
+                    int timeDelta = beatTime - m_manager.CurTimer;
 
                     if (i == 0)
                     {
