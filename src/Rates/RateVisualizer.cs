@@ -131,7 +131,7 @@ namespace Rates
         /// Accumulates milliseconds so trail particles are emitted at most about once per 50 ms
         /// instead of every frame.
         /// </summary>
-        int quickTime = 0;
+        int m_iTrailTimer = 0;
         int lastPlayTimer = 0;
         public void Update(TimeTracker gameTime)
         {
@@ -145,7 +145,7 @@ namespace Rates
                 }
             }
 
-            quickTime += gameTime.ElapsedMilli;
+            m_iTrailTimer += gameTime.ElapsedMilli;
 
             for (int i = 0; i < maxNumToDraw; i++)
             {
@@ -168,7 +168,7 @@ namespace Rates
 
                 // Marks at or left of -40 are off-screen and leave no trail. Both particles take
                 // the right outer sprite's colour and width so the two sides match.
-                if (m_sprLeft[i].Position.X > -40 && quickTime > 50)
+                if (m_sprLeft[i].Position.X > -40 && m_iTrailTimer > 50)
                 {
                     ParticleManager.GetParticle().Initialize(m_sprLeft[i].GetSpriteImage(), m_sprLeft[i].Position, m_sprLeft[i].Depth + 1.0f, 400, new Vector2(),
                                                             true, m_sprRight[i].Color, m_sprRight[i].Color, m_sprRight[i].WidthScale, 1.0f,true, new Vector2());
@@ -180,8 +180,8 @@ namespace Rates
 
             // Subtracts one interval rather than resetting, so the leftover time carries into the
             // next frame.
-            if (quickTime > 50)
-                quickTime -= 50;
+            if (m_iTrailTimer > 50)
+                m_iTrailTimer -= 50;
         }
 
         /// <summary>
