@@ -15,7 +15,7 @@ namespace Rates
     public class RateVisualizer
     {
         const int maxNumToDraw = 10;
-        Single m_fVisualizerHeight;
+        float m_fVisualizerHeight;
         List<RenderSprite> m_sprLeft;
         List<RenderSprite> m_sprLeft2;
         RenderSprite m_sprTarget;
@@ -29,7 +29,7 @@ namespace Rates
 
         float widthSpr = 60;
 
-        public RateVisualizer(Single visualizerHeight, RateManager manager)
+        public RateVisualizer(float visualizerHeight, RateManager manager)
         {
             // Full-screen additive glow that only becomes visible in Draw as the nearest beat
             // comes within 100 ms of the target.
