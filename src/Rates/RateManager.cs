@@ -20,7 +20,7 @@ namespace Rates
     /// </summary>
     public class RateManager
     {
-        private const int rateManagerSize = 750;
+        private const int visualizerWidth = 750;
         private int m_iTransitionTime;
         private int m_iForgiveness = 100;
 
@@ -56,7 +56,7 @@ namespace Rates
             m_iCurTimer = 0;
             m_iLastTimer = 0;
 
-            m_visualizer = new RateVisualizer(rateManagerSize, this);
+            m_visualizer = new RateVisualizer(visualizerWidth, this);
 
             m_bJustMarked = false;
 
@@ -91,7 +91,7 @@ namespace Rates
             m_iCurTimer = 0;
             m_iLastTimer = 0;
 
-            m_visualizer = new RateVisualizer(rateManagerSize,this);
+            m_visualizer = new RateVisualizer(visualizerWidth,this);
 
             m_bJustMarked = false;
 

@@ -15,7 +15,7 @@ namespace Rates
     public class RateVisualizer
     {
         const int maxNumToDraw = 10;
-        float m_fVisualizerHeight;
+        float m_fVisualizerWidth;
         List<RenderSprite> m_sprLeft;
         List<RenderSprite> m_sprLeft2;
         RenderSprite m_sprTarget;
@@ -29,7 +29,7 @@ namespace Rates
 
         float widthSpr = 60;
 
-        public RateVisualizer(float visualizerHeight, RateManager manager)
+        public RateVisualizer(float visualizerWidth, RateManager manager)
         {
             // Full-screen additive glow that only becomes visible in Draw as the nearest beat
             // comes within 100 ms of the target.
@@ -39,7 +39,7 @@ namespace Rates
             m_overlay.SurfaceScale = SceneRenderer.GetScreenDim() * 2.0f;
 
             m_manager = manager;
-            m_fVisualizerHeight = visualizerHeight;
+            m_fVisualizerWidth = visualizerWidth;
             m_vStartPosition = new Vector2(SceneRenderer.GetScreenDim().X / 2.0f, 620);
 
             m_sprLeft = new List<RenderSprite>(maxNumToDraw);
@@ -57,21 +57,21 @@ namespace Rates
                 // Starting offset is only a placeholder until the first Draw; Draw recomputes
                 // every position from the manager's timing each frame.
                 m_sprLeft.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
-                    new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
+                    new Vector2(visualizerWidth - visualizerWidth * manager.ForgivenessTime / 1000, 0);
                 m_sprLeft.Last().WidthScale = widthSpr;
                 m_sprLeft.Last().Color = Color.Cyan;
                 m_sprLeft.Last().Alpha = 0;
 
                 m_sprLeft2.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), innerDepth));
                 m_sprLeft2.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
-                    new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
+                    new Vector2(visualizerWidth - visualizerWidth * manager.ForgivenessTime / 1000, 0);
                 m_sprLeft2.Last().WidthScale = widthSpr * 0.6f;
                 m_sprLeft2.Last().Color = Color.White;
                 m_sprLeft2.Last().Alpha = 0;
 
                 m_sprRight.Add(SpriteManager.GetSprite("images/controls/weaponCharge", new Vector2(), outerDepth));
                 m_sprRight.Last().Position = m_vStartPosition + manager.TransitionTime / 1000.0f *
-                    new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
+                    new Vector2(visualizerWidth - visualizerWidth * manager.ForgivenessTime / 1000, 0);
                 m_sprRight.Last().WidthScale = widthSpr;
                 m_sprRight.Last().Color = Color.Cyan;
                 m_sprRight.Last().Alpha = 0;
@@ -80,7 +80,7 @@ namespace Rates
                 // The inner right mark is placed on the left side here, but Draw moves it to the
                 // right before it is ever drawn.
                 m_sprRight2.Last().Position = m_vStartPosition - manager.TransitionTime / 1000.0f *
-                    new Vector2(visualizerHeight - visualizerHeight * manager.ForgivenessTime / 1000, 0);
+                    new Vector2(visualizerWidth - visualizerWidth * manager.ForgivenessTime / 1000, 0);
                 m_sprRight2.Last().WidthScale = widthSpr * 0.6f;
                 m_sprRight2.Last().Color = Color.White;
                 m_sprRight2.Last().Alpha = 0;
@@ -246,12 +246,12 @@ namespace Rates
                         m_sprRight2[i].WidthScale = 0.6f * m_sprLeft[i].WidthScale;
                     }
 
-                    // Every 2400 ms of distance covers one m_fVisualizerHeight horizontally. Left
+                    // Every 2400 ms of distance covers one m_fVisualizerWidth horizontally. Left
                     // marks go left of centre and right marks mirror them.
-                    m_sprLeft[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerHeight, 0);
-                    m_sprLeft2[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerHeight, 0);
-                    m_sprRight[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerHeight, 0);
-                    m_sprRight2[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerHeight, 0);
+                    m_sprLeft[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
+                    m_sprLeft2[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
+                    m_sprRight[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
+                    m_sprRight2[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
 
                     // Only the left X is tested; the right mark is its mirror image and is drawn
                     // or hidden along with it.
