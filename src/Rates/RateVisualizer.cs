@@ -219,7 +219,7 @@ namespace Rates
 
                 if (beatTime >= 0)
                 {
-                    float scale = 2400;
+                    float msPerWidth = 2400;
                     // Signed distance in milliseconds from the current time to the beat; zero puts
                     // the mark on the target.
                     int timeDelta = beatTime - m_manager.CurTimer;
@@ -248,10 +248,10 @@ namespace Rates
 
                     // Every 2400 ms of distance covers one m_fVisualizerWidth horizontally. Left
                     // marks go left of centre and right marks mirror them.
-                    m_sprLeft[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
-                    m_sprLeft2[i].Position = m_vStartPosition - new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
-                    m_sprRight[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
-                    m_sprRight2[i].Position = m_vStartPosition + new Vector2(timeDelta / scale * m_fVisualizerWidth, 0);
+                    m_sprLeft[i].Position = m_vStartPosition - new Vector2(timeDelta / msPerWidth * m_fVisualizerWidth, 0);
+                    m_sprLeft2[i].Position = m_vStartPosition - new Vector2(timeDelta / msPerWidth * m_fVisualizerWidth, 0);
+                    m_sprRight[i].Position = m_vStartPosition + new Vector2(timeDelta / msPerWidth * m_fVisualizerWidth, 0);
+                    m_sprRight2[i].Position = m_vStartPosition + new Vector2(timeDelta / msPerWidth * m_fVisualizerWidth, 0);
 
                     // Only the left X is tested; the right mark is its mirror image and is drawn
                     // or hidden along with it.
