@@ -5,7 +5,7 @@ using System.Linq;
 namespace Rates
 {
     /// <summary>
-    /// Maps the music play position to a spawn-rate pattern. Each pattern runs until its end time.
+    /// Maps the music play position to a beat pattern. Each pattern runs until its end time.
     /// AddPattern must be called in rising end-time order, and at least once before Update or
     /// EndTime is used.
     /// </summary>
