@@ -44,10 +44,10 @@ namespace Weapons
 		public override void UpdateWeapon(TimeTracker gameTime)
 		{
 			// Counts shatters this frame so each shatter sound is offset a further 50 ms.
-			int iStuckCount = 0;
+			int iShatterCount = 0;
 			removeList.Clear();
 			allunits.Clear();
-			float strongestPitch = 0;
+			float averageScoreMod = 0;
 			int iAttachedCount = 0;
 			// Removals are deferred to removeList so indices into both parallel lists stay aligned
 			// during the loop.
@@ -83,8 +83,8 @@ namespace Weapons
 						RenderSprite newSprite = SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(601, 824, 122, 45), projectile.Sprite.Position, projectile.Sprite.Depth);
 						newSprite.WidthScale = newSprite.WidthScale / 2;
 						projectile.Sprite = newSprite;
-						SoundManager.AddSoundToPlay(expl, 0.1f, 0, iStuckCount * 50);
-						iStuckCount++;
+						SoundManager.AddSoundToPlay(expl, 0.1f, 0, iShatterCount * 50);
+						iShatterCount++;
 					}
 					// Still in flight, or just landed this frame: it can only stick from the next
 					// frame on.
@@ -102,7 +102,7 @@ namespace Weapons
 
 				if (attached)
 				{
-					strongestPitch += projectile.ScoreMod;
+					averageScoreMod += projectile.ScoreMod;
 					iAttachedCount++;
 
 					for(int i=0; i < 10; i++)
@@ -126,12 +126,12 @@ namespace Weapons
 			}
 			// Averages the score modifier over the charges that stuck this frame. With none it is
 			// 0/0, but then no unit is damaged below.
-			strongestPitch /= iAttachedCount;
+			averageScoreMod /= iAttachedCount;
 
 			foreach (EnemyUnit eu in allunits)
 			{
 				float damage = eu.Damage((int)eDamageTypes.DAMAGE_STICKY, 3000);
-				Game1.RegisterDamage(damage * strongestPitch);
+				Game1.RegisterDamage(damage * averageScoreMod);
 			}
 
 			// remove expired projectiles
@@ -155,15 +155,15 @@ namespace Weapons
 		{
 			// Depth grows 200 per lane, with up to 5 of jitter so charges in one lane do not share
 			// a depth.
-			float x = (-1700 + verticalIndex * 200 + 56 + SceneRenderer.GetRand(0, 5)) / Game1.DepthDivisor;
+			float depth = (-1700 + verticalIndex * 200 + 56 + SceneRenderer.GetRand(0, 5)) / Game1.DepthDivisor;
 
 			Vector2 firePosition = firer.GetJointPosition(23);
 			SoundManager.AddSoundToPlay(launch, 0.3f, 0, verticalIndex * 50);
-			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, x), firePosition, groundHeight, 200f, new Vector2(140 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
+			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, depth), firePosition, groundHeight, 200f, new Vector2(140 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
 
-			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, x), firePosition, groundHeight, 200f, new Vector2(110 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
+			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, depth), firePosition, groundHeight, 200f, new Vector2(110 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
 
-			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, x), firePosition, groundHeight, 200f, new Vector2(170 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
+			m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(81, 990, 53, 26), firePosition, depth), firePosition, groundHeight, 200f, new Vector2(170 + SceneRenderer.GetRand(0, 25), -300), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
 
 			// One timer per charge added above, keeping the lists the same length.
 			m_projectileTimers.Add(0);
