@@ -37,7 +37,7 @@ namespace Weapons
             SoundManager.AddSoundToPlay(healSound, 0.5f, 1.0f, verticalIndex * 50);
             // Particle depth uses the lane formula with offset 51, one unit in front of the laser
             // beam depth for the same lane.
-            float pos = (-1700 + verticalIndex * 200 + 51) / PrototypeDefense.Game1.DepthDivisor;
+            float depth = (-1700 + verticalIndex * 200 + 51) / PrototypeDefense.Game1.DepthDivisor;
 
             foreach (AllyUnit au in allAllies)
             {
@@ -48,7 +48,7 @@ namespace Weapons
                 {
                     // Five health icons per ally drift up and fade over 1000 ms, pulled back down
                     // by the 300 vertical gravity.
-                    ParticleManager.GetParticle().Initialize(particleImg, au.Position, pos, 1000,
+                    ParticleManager.GetParticle().Initialize(particleImg, au.Position, depth, 1000,
                         new Vector2(SceneRenderer.GetRand(-100f, 100f), -SceneRenderer.GetRand(100f, 400f)),
                         true, Microsoft.Xna.Framework.Color.White, Microsoft.Xna.Framework.Color.White,
                         40f, 40f, false, new Vector2(0f, 300f));
