@@ -76,8 +76,8 @@ namespace Weapons
                         // takes 100, and at the edge takes 0.
                         float amount = damage * (1 - (e.Position - p.Position).Length() / radius);
 
-                        float ret = e.Damage(0, amount);
-                        Game1.RegisterDamage(ret * p.ScoreMod);
+                        float score = e.Damage(0, amount);
+                        Game1.RegisterDamage(score * p.ScoreMod);
                     }
                     allunits.Clear();
                 }

@@ -71,12 +71,12 @@ namespace Weapons
                         // drops below 30.
                         float damage = 60 * (0.5f + 0.5f * (1 - ratio));
 
-                        float realD = e.Damage(0, damage);
+                        float damageDealt = e.Damage(0, damage);
 
                         e.InternalLaserDamage(damage);
                         // Score uses the value Damage returns rather than the requested damage,
                         // scaled by scoreMod.
-                        Game1.RegisterDamage(realD * scoreMod);
+                        Game1.RegisterDamage(damageDealt * scoreMod);
 
                         for (int i = 0; i < 10; i++)
                         {
@@ -96,11 +96,11 @@ namespace Weapons
             float screenDim = SceneRenderer.GetScreenDim().X;
             // The beam runs from joint 23 to the right screen edge; placing its centre at half
             // that width lines it up with both ends.
-            float rightSide = screenDim - laserStart.X;
-            Vector2 beamStart = laserStart + new Vector2(rightSide / 2, 0);
-            beamSpr[verticalIndex].GetSpriteImage().Width = rightSide;
-            beamSpr[verticalIndex].SurfaceScale = new Vector2(rightSide, beamSpr[verticalIndex].SurfaceScale.Y);
-            beamSpr[verticalIndex].Position = beamStart;
+            float beamWidth = screenDim - laserStart.X;
+            Vector2 beamCentre = laserStart + new Vector2(beamWidth / 2, 0);
+            beamSpr[verticalIndex].GetSpriteImage().Width = beamWidth;
+            beamSpr[verticalIndex].SurfaceScale = new Vector2(beamWidth, beamSpr[verticalIndex].SurfaceScale.Y);
+            beamSpr[verticalIndex].Position = beamCentre;
             beamSpr[verticalIndex].Alpha = 1f;
 
             // Shards are activated over one screen width from the firer, the same span used for
