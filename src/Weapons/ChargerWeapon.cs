@@ -14,7 +14,7 @@ namespace Weapons
     /// </summary>
     public class ChargerWeapon : Weapon
     {
-        CharacterManager m_sat;
+        CharacterManager m_slime;
 
         private float m_fChargeUp;
 
@@ -25,8 +25,8 @@ namespace Weapons
         public ChargerWeapon(Enemies.EnemyManager e, int index)
             : base (e, 1, index)
         {
-            m_sat = new CharacterManager("outfits/enemies/slime/outfit");
-            m_sat.WorldPosition = new Vector2(400, 150);
+            m_slime = new CharacterManager("outfits/enemies/slime/outfit");
+            m_slime.WorldPosition = new Vector2(400, 150);
             m_fChargeUp = 0;
 
             particleImg = SpriteManager.GetImage("images/other/fireparticle");
@@ -82,8 +82,8 @@ namespace Weapons
 
         public override void WeaponDraw(TimeTracker gameTime)
         {
-            m_sat.DrawUpdater(gameTime);
-            m_sat.Draw(gameTime);
+            m_slime.DrawUpdater(gameTime);
+            m_slime.Draw(gameTime);
         }
     }
 }
