@@ -43,7 +43,7 @@ namespace Weapons
 		public override void FireAction(AllyUnit firer, Vector2 startLoc, float groundHeight, int verticalIndex, float pitchMod, float scoreMod)
 		{
 			// The last argument scales with the lane, so each lane plays the sound differently.
-			SoundManager.AddSoundToPlay(laser, (float).5, 1, verticalIndex * 50);
+			SoundManager.AddSoundToPlay(laser, 0.5f, 1, verticalIndex * 50);
 
 			//If there's an enemy, get it
 			EnemyUnit frontEnemy = m_enemyManager.GetFrontEnemy(verticalIndex, startLoc.X, false);
