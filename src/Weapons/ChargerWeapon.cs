@@ -49,7 +49,7 @@ namespace Weapons
 
             for (int j = 0; j < 20; j++)
             {
-                float dir = SceneRenderer.GetRand(0, 6.2831855f);
+                float dir = SceneRenderer.GetRand(0, MathHelper.TwoPi);
                 ParticleManager.GetParticle().Initialize(particleImg, loc, -1.0f,
                     (int)SceneRenderer.GetRand(300, 700),
                     SceneRenderer.GetRand(50, 200) * new Vector2((float)Math.Sin(dir),
