@@ -42,7 +42,7 @@ namespace Weapons
                 // The charge is divided by the number of enemies, so the row's total damage equals
                 // the charge whatever the count. An empty row skips the loop, so there is no
                 // division by zero.
-                e.Damage(0, m_fChargeUp / enemies.Count);
+                e.Damage((int)Enemies.eDamageTypes.DAMAGE_NORMAL, m_fChargeUp / enemies.Count);
             }
             m_fChargeUp = 0;
             Vector2 loc = firer.Position + new Vector2(100, -300);

@@ -41,7 +41,7 @@ namespace Weapons
             // sixth hit on.
             while (curEnemy != null && curEnemy.Position.X - curStart < 600)
             {
-                float score = curEnemy.Damage(0, 50 * (0.5f + ((float)dmgPercent / 10)));
+                float score = curEnemy.Damage((int)eDamageTypes.DAMAGE_NORMAL, 50 * (0.5f + ((float)dmgPercent / 10)));
                 Game1.RegisterDamage(score * scoreMod);
                 dmgPercent--;
                 if (dmgPercent < 0) dmgPercent = 0;

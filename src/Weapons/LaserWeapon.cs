@@ -56,7 +56,7 @@ namespace Weapons
 			{
 				maxRightExtent = frontEnemy.Position.X;
 				// Only the value returned here counts toward the score, scaled by scoreMod.
-				float damageDealt = frontEnemy.Damage(0, 34);
+				float damageDealt = frontEnemy.Damage((int)eDamageTypes.DAMAGE_NORMAL, 34);
 				frontEnemy.InternalLaserDamage(34);
 
 				Game1.RegisterDamage(damageDealt * scoreMod);

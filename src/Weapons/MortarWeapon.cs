@@ -76,7 +76,7 @@ namespace Weapons
                         // takes 100, and at the edge takes 0.
                         float amount = damage * (1 - (e.Position - p.Position).Length() / radius);
 
-                        float score = e.Damage(0, amount);
+                        float score = e.Damage((int)eDamageTypes.DAMAGE_NORMAL, amount);
                         Game1.RegisterDamage(score * p.ScoreMod);
                     }
                     allunits.Clear();

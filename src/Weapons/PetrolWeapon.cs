@@ -83,7 +83,7 @@ namespace Weapons
                             }
                             foreach(EnemyUnit enemy in damageEnemies)
                             {
-                                float damageValue = enemy.Damage(0, 6f);
+                                float damageValue = enemy.Damage((int)eDamageTypes.DAMAGE_NORMAL, 6f);
                                 PrototypeDefense.Game1.RegisterDamage(damageValue * p.ScoreMod);
                             }
                         }

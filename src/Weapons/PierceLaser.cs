@@ -71,7 +71,7 @@ namespace Weapons
                         // drops below 30.
                         float damage = 60 * (0.5f + 0.5f * (1 - ratio));
 
-                        float damageDealt = e.Damage(0, damage);
+                        float damageDealt = e.Damage((int)eDamageTypes.DAMAGE_NORMAL, damage);
 
                         e.InternalLaserDamage(damage);
                         // Score uses the value Damage returns rather than the requested damage,
