@@ -112,7 +112,7 @@ namespace Weapons
             float depth = (-1700 + verticalIndex * 200 + 54) / Game1.DepthDivisor;
 
             m_projectiles.Add(new Projectile(SpriteManager.GetSprite("images/units/allyPieces1", new Rectangle(138, 990, 47, 31), loc, depth + SceneRenderer.GetRand(0f, .0001f)),
-                    loc, groundHeight, 400f, new Vector2(240, -200), 0, scoreMod, verticalIndex));
+                    loc, groundHeight, 400f, new Vector2(240, -200), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
         }
     }
 }

@@ -137,7 +137,7 @@ namespace Weapons
                 float launchAngle = -1;
                 // All six leave at -1 radian, up and forward; speed drops 20 per shot, from
                 // 320-330 down to 220-230, spreading where they land. Gravity is 200.
-                m_projectiles.Add(new Projectile(spr, fireStart, groundHeight, 200, (320 - 20 * i + SceneRenderer.GetRand(0f, 10f)) * new Vector2((float)Math.Cos(launchAngle), (float)Math.Sin(launchAngle)), 0, scoreMod, verticalIndex));
+                m_projectiles.Add(new Projectile(spr, fireStart, groundHeight, 200, (320 - 20 * i + SceneRenderer.GetRand(0f, 10f)) * new Vector2((float)Math.Cos(launchAngle), (float)Math.Sin(launchAngle)), (int)eWeaponMods.Mod_Normal, scoreMod, verticalIndex));
                 lifeTime.Add(0);
                 spawnIter.Add(0);
             }
