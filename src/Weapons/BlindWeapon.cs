@@ -39,8 +39,6 @@ namespace Weapons
         {
             List<EnemyUnit> enemies = m_enemyManager.AllEnemies(verticalIndex);
 
-            float screenWidth = SceneRenderer.GetScreenDim().X;
-
             Vector2 firerPos = firer.GetJointPosition(23);
             foreach (EnemyUnit e in enemies)
             {
