@@ -49,13 +49,13 @@ namespace Weapons
 
         public abstract void FireAction(AllyUnit firer, Vector2 startLoc, float groundHeight, int verticalIndex, float pitchMod, float scoreMod);
 
-        public void Fire(AllyUnit firer, Vector2 startLoc, float groundHeight, int verticalIndex, float pitchMod, float scoreMods)
+        public void Fire(AllyUnit firer, Vector2 startLoc, float groundHeight, int verticalIndex, float pitchMod, float scoreMod)
         {
             m_lastFirer = firer;
             // The fire pose lasts 300 ms; after that Update raises the flag RevertAnim hands out.
             m_iFireAnimTimer = 300;
             m_iRechargeTimer = m_iRechargeTime;
-            FireAction(firer, startLoc, groundHeight, verticalIndex, pitchMod, scoreMods);
+            FireAction(firer, startLoc, groundHeight, verticalIndex, pitchMod, scoreMod);
         }
 
         public bool CanFire
