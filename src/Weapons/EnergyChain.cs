@@ -32,7 +32,7 @@ namespace Weapons
             float curStart = startLoc.X;
             // Chain starts at the front enemy in this lane ahead of the firer's X.
             EnemyUnit curEnemy = m_enemyManager.GetFrontEnemy(verticalIndex, curStart, true);
-            int dmgPercent = 5;
+            int dmgTenths = 5;
 
             SoundManager.AddSoundToPlay(launch, 0.3f, 0, verticalIndex * 50);
 
@@ -41,10 +41,10 @@ namespace Weapons
             // sixth hit on.
             while (curEnemy != null && curEnemy.Position.X - curStart < 600)
             {
-                float score = curEnemy.Damage((int)eDamageTypes.DAMAGE_NORMAL, 50 * (0.5f + ((float)dmgPercent / 10)));
+                float score = curEnemy.Damage((int)eDamageTypes.DAMAGE_NORMAL, 50 * (0.5f + ((float)dmgTenths / 10)));
                 Game1.RegisterDamage(score * scoreMod);
-                dmgPercent--;
-                if (dmgPercent < 0) dmgPercent = 0;
+                dmgTenths--;
+                if (dmgTenths < 0) dmgTenths = 0;
                 curStart = curEnemy.Position.X;
                 curEnemy = m_enemyManager.GetFrontEnemy(verticalIndex, curStart, true);
             }
