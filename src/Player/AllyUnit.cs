@@ -126,28 +126,28 @@ namespace Player
         //actions
         public void Action(int i)
         {
-            int animIndex = 0;
+            int blendMs = 0;
             if (i == 0)
             {
-                animIndex = 200;
+                blendMs = 200;
             }
             else if (i == 1)
             {
-                animIndex = 200;
+                blendMs = 200;
             }
             else if (i == 2)
             {
-                animIndex = 0;
+                blendMs = 0;
             }
             else if (i == 3)
             {
-                animIndex = 200;
+                blendMs = 200;
             }
             else if (i == 4)
             {
-                animIndex = 200; // walk
+                blendMs = 200; // walk
             }
-            m_character.SetAnimation(i, animIndex);
+            m_character.SetAnimation(i, blendMs);
         }
 
         public void Damage(float f, EnemyUnit enemy)
