@@ -47,16 +47,16 @@ namespace Player
 
             // Damage taken scales with difficulty: 0.6, 0.9 or 1.5. Any other value leaves the
             // modifier at 0.
-            int temp = Game1.GetDifficulty();
-            if (temp == 0)
+            int difficulty = Game1.GetDifficulty();
+            if (difficulty == 0)
             {
                 m_fDamageModifier = .6f;
             }
-            else if (temp == 1)
+            else if (difficulty == 1)
             {
                 m_fDamageModifier = .9f;
             }
-            else if (temp == 2)
+            else if (difficulty == 2)
             {
                 m_fDamageModifier = 1.5f;
             }
