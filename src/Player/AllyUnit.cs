@@ -48,11 +48,11 @@ namespace Player
             // Damage taken scales with difficulty: 0.6, 0.9 or 1.5. Any other value leaves the
             // modifier at 0.
             int difficulty = Game1.GetDifficulty();
-            if (difficulty == 0)
+            if (difficulty == Game1.DIFFICULTY_EASY)
             {
                 m_fDamageModifier = .6f;
             }
-            else if (difficulty == 1)
+            else if (difficulty == Game1.DIFFICULTY_MEDIUM)
             {
                 m_fDamageModifier = .9f;
             }
