@@ -152,13 +152,11 @@ namespace Player
 
         public void Damage(float f, EnemyUnit enemy)
         {
-            float modifier = m_fDamageModifier;
-
             if (f > 0)
             {
                 // Only positive damage is scaled and counted; negative values heal at full
                 // strength.
-                f *= modifier;
+                f *= m_fDamageModifier;
                 Game1.RegisterDamage();
             }
 
