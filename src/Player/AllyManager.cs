@@ -414,7 +414,7 @@ namespace Player
         {
             // Assigned but not used below; the damage passed to Fire uses LastDistToCenter
             // directly.
-            float multi = (float)m_control.LastDistToCenter / m_control.GetManager().ForgivenessTime;
+            float multi = m_control.LastDistToCenter / m_control.GetManager().ForgivenessTime;
             if (m_iAttackIndex < 0)
             {
                 //nothing
@@ -457,7 +457,7 @@ namespace Player
                         float strengthMod = (1f + 0.25f * m_iCombo) - 1f;
 
                         // The hit Y is 50 below the fire point, back at the unit's own position.
-                        m_weapons[weapIndex].Fire(m_character[i, weapIndex], characterPos, characterPos.Y + 50f, i, 0f, strengthMod * (float)m_control.LastDistToCenter);
+                        m_weapons[weapIndex].Fire(m_character[i, weapIndex], characterPos, characterPos.Y + 50f, i, 0f, strengthMod * m_control.LastDistToCenter);
                     }
                 }
             }
