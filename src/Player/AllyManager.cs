@@ -464,16 +464,16 @@ namespace Player
         }
 
         /// <summary>
-        /// Despite the parameter name, column is the lane (first index); the scan runs from the
-        /// armor column down, returning the first unit left of startPos.
+        /// The scan of the given row (lane) runs from the armor column down, returning the first
+        /// unit left of startPos.
         /// </summary>
-        public AllyUnit GetFrontUnit(int column, float startPos)
+        public AllyUnit GetFrontUnit(int row, float startPos)
         {
             for (int i = 4; i >= 0; i--)
             {
-                if (m_character[column, i] != null && m_character[column, i].Position.X < startPos)
+                if (m_character[row, i] != null && m_character[row, i].Position.X < startPos)
                 {
-                    return m_character[column, i];
+                    return m_character[row, i];
                 }
             }
             return null;
@@ -506,14 +506,14 @@ namespace Player
         /// <summary>
         /// Also returns the shared list, so it invalidates any earlier AlliesInRange result.
         /// </summary>
-        public List<AllyUnit> GetRowUnits(int column)
+        public List<AllyUnit> GetRowUnits(int row)
         {
             unitsInRange.Clear();
             for (int i = 0; i < 5; i++)
             {
-                if (m_character[column, i] != null)
+                if (m_character[row, i] != null)
                 {
-                    unitsInRange.Add(m_character[column, i]);
+                    unitsInRange.Add(m_character[row, i]);
                 }
             }
             return unitsInRange;
