@@ -38,10 +38,10 @@ namespace Player
             float xSeparation = 100;
             // Type 4 takes the same layout as type 0 with a keyboard sheet; type 3 reverses the
             // sheet rows, and types 1 and 2 map slots to rows one by one.
-            if (ControlManager.ControllerType() == 0 || ControlManager.ControllerType() == 4)
+            if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOX || ControlManager.ControllerType() == ControllerTypes.CONT_XBOXKEYBOARD)
             {
                 string imgPath = "images/controls/colorButtons";
-                if (ControlManager.ControllerType() == 4)
+                if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXKEYBOARD)
                 {
                     imgPath = "images/controls/colorButtonsKeyboard";
                 }
@@ -60,7 +60,7 @@ namespace Player
                     }
                 }
             }
-            else if (ControlManager.ControllerType() == 3)
+            else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXOMNI)
             {
                 for (int i = 0; i < 4; i++)
                 {
@@ -75,7 +75,7 @@ namespace Player
                     }
                 }
             }
-            else if (ControlManager.ControllerType() == 1)
+            else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 m_bButtonsHeld[0] = false;
                 m_bButtonsHeld[1] = false;
@@ -154,7 +154,7 @@ namespace Player
             Color bullet = Color.Lime;
             // These colours follow the slot-to-row mapping chosen per controller type in the
             // constructor; the slot not named in each branch stays lime.
-            if (ControlManager.ControllerType() == 0 || ControlManager.ControllerType() == 4)
+            if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOX || ControlManager.ControllerType() == ControllerTypes.CONT_XBOXKEYBOARD)
             {
                 if (index == 1)
                 {
@@ -169,7 +169,7 @@ namespace Player
                     bullet = new Color(50,90,255);
                 }
             }
-            else if (ControlManager.ControllerType() == 3)
+            else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXOMNI)
             {
                 if (index == 2)
                 {
@@ -184,7 +184,7 @@ namespace Player
                     bullet = new Color(50, 90, 255);
                 }
             }
-            else if (ControlManager.ControllerType() == 1)
+            else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 if (index == 0)
                 {

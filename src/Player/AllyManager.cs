@@ -399,8 +399,8 @@ namespace Player
             }
             if (m_bCanShift)
             {
-                if (ControlManager.KeyPressed(Keys.Space) || ((ControlManager.ControllerType() == 0 || ControlManager.ControllerType() == 3) && ControlManager.WhammyHit(ControlManager.ActiveMenuIndex))
-                    || (ControlManager.ControllerType() == 1 && ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.LeftShoulder))
+                if (ControlManager.KeyPressed(Keys.Space) || ((ControlManager.ControllerType() == ControllerTypes.CONT_XBOX || ControlManager.ControllerType() == ControllerTypes.CONT_XBOXOMNI) && ControlManager.WhammyHit(ControlManager.ActiveMenuIndex))
+                    || (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM && ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.LeftShoulder))
                     || (ControlManager.ControllerType() == 2 && (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.LeftShoulder)
                     || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.RightShoulder) || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.LeftTrigger)
                     || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.RightTrigger))))
