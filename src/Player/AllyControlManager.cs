@@ -151,67 +151,67 @@ namespace Player
 
         public void SpawnParticleHit(int index)
         {
-            Color bullet = Color.Lime;
+            Color particleColor = Color.Lime;
             // These colours follow the slot-to-row mapping chosen per controller type in the
             // constructor; the slot not named in each branch stays lime.
             if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOX || ControlManager.ControllerType() == ControllerTypes.CONT_XBOXKEYBOARD)
             {
                 if (index == 1)
                 {
-                    bullet = Color.Red;
+                    particleColor = Color.Red;
                 }
                 else if (index == 2)
                 {
-                    bullet = new Color(250,250,50);
+                    particleColor = new Color(250,250,50);
                 }
                 else if (index == 3)
                 {
-                    bullet = new Color(50,90,255);
+                    particleColor = new Color(50,90,255);
                 }
             }
             else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXOMNI)
             {
                 if (index == 2)
                 {
-                    bullet = Color.Red;
+                    particleColor = Color.Red;
                 }
                 else if (index == 1)
                 {
-                    bullet = new Color(250, 250, 50);
+                    particleColor = new Color(250, 250, 50);
                 }
                 else if (index == 0)
                 {
-                    bullet = new Color(50, 90, 255);
+                    particleColor = new Color(50, 90, 255);
                 }
             }
             else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 if (index == 0)
                 {
-                    bullet = Color.Red;
+                    particleColor = Color.Red;
                 }
                 else if (index == 1)
                 {
-                    bullet = new Color(250, 250, 50);
+                    particleColor = new Color(250, 250, 50);
                 }
                 else if (index == 2)
                 {
-                    bullet = new Color(50, 90, 255);
+                    particleColor = new Color(50, 90, 255);
                 }
             }
             else if (ControlManager.ControllerType() == 2)
             {
                 if (index == 0)
                 {
-                    bullet = new Color(50, 90, 255);
+                    particleColor = new Color(50, 90, 255);
                 }
                 else if (index == 1)
                 {
-                    bullet = new Color(250, 250, 50);
+                    particleColor = new Color(250, 250, 50);
                 }
                 else if (index == 3)
                 {
-                    bullet = Color.Red;
+                    particleColor = Color.Red;
                 }
             }
             for (int i = 0; i < 20; ++i)
@@ -223,7 +223,7 @@ namespace Player
                 int ttl = (int)(SceneRenderer.GetRand(500, 1000));
                 ParticleManager.GetParticle().Initialize(weaponCharged,
                     m_ButtonSprites[index,0].Position, -700 / PrototypeDefense.Game1.DepthDivisor, ttl, SceneRenderer.GetRand(200,400)*
-                    new Vector2((float)Math.Sin(dir), (float)Math.Cos(dir)), true, bullet, bullet, size, size, true,
+                    new Vector2((float)Math.Sin(dir), (float)Math.Cos(dir)), true, particleColor, particleColor, size, size, true,
                     new Vector2(0,300));
             }
         }
