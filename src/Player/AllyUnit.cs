@@ -150,23 +150,23 @@ namespace Player
             m_character.SetAnimation(i, blendMs);
         }
 
-        public void Damage(float f, EnemyUnit enemy)
+        public void Damage(float amount, EnemyUnit enemy)
         {
-            if (f > 0)
+            if (amount > 0)
             {
                 // Only positive damage is scaled and counted; negative values heal at full
                 // strength.
-                f *= m_fDamageModifier;
+                amount *= m_fDamageModifier;
                 Game1.RegisterDamage();
             }
 
             if (m_iType == 4)
             {
                 // Type 4 halves all health changes, heals included, after the difficulty scale.
-                f *= .5f;
+                amount *= .5f;
             }
 
-            m_fHealth -= f;
+            m_fHealth -= amount;
             // Healing can never lift health above the starting value.
             if (m_fHealth > m_fStartingHealth)
             {
@@ -179,7 +179,7 @@ namespace Player
                 enemy.Damage(0, 30);
             }
 
-            if (m_iType == 2 && f > 0f)
+            if (m_iType == 2 && amount > 0f)
             {
                 List<EnemyUnit> toDamage = new List<EnemyUnit>(30);
                 SoundManager.AddSoundToPlay(expl, 0.3f);
