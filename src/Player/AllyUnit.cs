@@ -102,9 +102,9 @@ namespace Player
             m_shadow = SpriteManager.GetSprite("images/units/footshadow", m_character.WorldPosition, (-1800f) / Game1.DepthDivisor);
         }
 
-        public void SetResized(float f)
+        public void SetResized(float scale)
         {
-            m_character.SetWorldScale(.5f * f);
+            m_character.SetWorldScale(.5f * scale);
         }
 
         public Vector2 GetJointPosition(int i) { return m_character.GetJoint(i).GetPosition(); }
