@@ -97,7 +97,7 @@ namespace Enemies {
 
         public override void RunAI(TimeTracker gameTime, AllyManager manager,  int column) {
             if (!IsFloating()) {
-                AllyUnit temp = manager.GetFrontUnit(column, Position.X);
+                AllyUnit frontUnit = manager.GetFrontUnit(column, Position.X);
                 // When the charge runs out, all stored damage fires in one hit and the store is
                 // cleared, even when no ally is in front.
                 if (this.chargeTime > 0) {
@@ -107,14 +107,14 @@ namespace Enemies {
                         //Fire
                         float xDest = 0;
                         // With no front unit the beam is aimed at x = 0 and deals no damage.
-                        if (temp != null) {
-                            xDest = temp.Position.X;
-                            temp.Damage(chargeDmg, this);
+                        if (frontUnit != null) {
+                            xDest = frontUnit.Position.X;
+                            frontUnit.Damage(chargeDmg, this);
                             for (int i = 0; i < 10; i++) {
-                                Vector2 tempRand = 1.3f * new Vector2(-SceneRenderer.GetRand(200, 400), SceneRenderer.GetRand(-300, 300));
-                                float rot = VectorTools.GetAngleFromVector(tempRand);
-                                Vector2 pos = new Vector2(temp.Position.X, start.Y);
-                                ParticleManager.GetParticle().Initialize(this.particleImg, pos, -1, (int)SceneRenderer.GetRand(700, 900), tempRand, true, Color.White, Color.White, 30, 30, true, new Vector2(0, 100), rot, 0);
+                                Vector2 velocity = 1.3f * new Vector2(-SceneRenderer.GetRand(200, 400), SceneRenderer.GetRand(-300, 300));
+                                float rot = VectorTools.GetAngleFromVector(velocity);
+                                Vector2 pos = new Vector2(frontUnit.Position.X, start.Y);
+                                ParticleManager.GetParticle().Initialize(this.particleImg, pos, -1, (int)SceneRenderer.GetRand(700, 900), velocity, true, Color.White, Color.White, 30, 30, true, new Vector2(0, 100), rot, 0);
                             }
                         }
                         chargeDmg = 0;
@@ -162,7 +162,7 @@ namespace Enemies {
                 }
                 // Melee range is within 100 px ahead. The attack animation starts when the timer
                 // is 0, and the timer is reset on leaving range.
-                if (temp != null && Position.X - temp.Position.X < 100) {
+                if (frontUnit != null && Position.X - frontUnit.Position.X < 100) {
                     if (atkTimer == 0)
                         this.m_character.SetAnimation(2, 200);
                     atkTimer += gameTime.ElapsedMilli;
@@ -170,7 +170,7 @@ namespace Enemies {
                     // carried over. For example, a modifier of 2 gives a hit every 500 ms.
                     if (atkTimer > (1000 / m_fSpeedModifier)) {
                         atkTimer -= (int)(1000 / m_fSpeedModifier); 
-                        temp.Damage(21, this);
+                        frontUnit.Damage(21, this);
                     }
                 } else {
                     if (atkTimer > 0) {
