@@ -53,9 +53,9 @@ namespace Enemies
             {
                 float angle = SceneRenderer.GetRand(0f, 2 * (float)Math.PI);
                 ParticleManager.GetParticle().Initialize(particleImg, this.Position - new Vector2(0f, 50f), -1f,
-                    (int)(SceneRenderer.GetRand(300f, 700f)), SceneRenderer.GetRand(50f, allyExplodeDist) *
+                    (int)(SceneRenderer.GetRand(300f, 700f)), SceneRenderer.GetRand(50f, 200f) *
                     new Vector2((float)Math.Sin(angle), (float)Math.Cos(angle)), true,
-                    Color.Red, Color.White, 10f, allyExplodeDist, true, Vector2.Zero);
+                    Color.Red, Color.White, 10f, 200f, true, Vector2.Zero);
             }
 
             if (m_targets == null)
@@ -88,7 +88,7 @@ namespace Enemies
                 {
                     if ((e.Position - this.Position).Length() < 50f && e.Row == this.Row)
                     {
-                        e.Damage(0, allyExplodeDist);
+                        e.Damage(0, 200f);
                     }
                 }
             }
