@@ -52,7 +52,7 @@ namespace Enemies
 				// the killing blow.
 				if (m_fHealth <= 0)
 				{
-					m_iDeathTime = -1;
+					m_fDeathTime = -1;
 					SoundManager.AddSoundToPlay(expl, 0.2f, 0, 0);
 					for (int a = 0; a < 10; a++)
 					{

@@ -64,7 +64,7 @@ namespace Enemies
                     //die
                     m_fHealth = -999f;
                     // The bullet dies without a death delay.
-                    m_iDeathTime = -1;
+                    m_fDeathTime = -1;
                     int diffr = PrototypeDefense.Game1.GetDifficulty();
                     if (diffr == 0)
                     {
@@ -101,7 +101,7 @@ namespace Enemies
                 {
                     //die
                     m_fHealth = -999f;
-                    m_iDeathTime = -1;
+                    m_fDeathTime = -1;
                 }
 
             }

@@ -22,7 +22,7 @@ namespace Enemies
         protected Vector2 m_vGroundedPosition;
         protected float m_fGoalFloatPosition;
         private int m_iTimeFloated;
-        protected float m_iDeathTime;
+        protected float m_fDeathTime;
         protected int m_iBlindTimer;
         protected float m_fStartingScale;
         protected RenderSprite m_shadow;
@@ -73,7 +73,7 @@ namespace Enemies
             m_character.Mirror = true;
             m_character.SetWorldScale(worldScale);
             m_character.RecalcPos();
-            m_iDeathTime = 1000f;
+            m_fDeathTime = 1000f;
             m_shadow = SpriteManager.GetSprite("images/units/footshadow", m_character.WorldPosition, -1801f/ Game1.DepthDivisor);
             if (!isShadow)
             {
@@ -154,18 +154,18 @@ namespace Enemies
             {
                 // An exact 1000 means the first dead frame, so the death animation starts only
                 // once; ResetState sets it back to 1000.
-                if (m_iDeathTime == 1000f)
+                if (m_fDeathTime == 1000f)
                 {
                     m_character.SetAnimation(3, 200);
                     m_character.AnimSpeed = 2f;
                 }
-                m_iDeathTime -= gameTime.ElapsedMilli;
+                m_fDeathTime -= gameTime.ElapsedMilli;
                 RunDeathAI(gameTime, manager, column);
             }
             m_character.Update(gameTime);
         }
 
-        public bool Removeable { get { return !(this.Alive) && m_iDeathTime <= 0f; } }
+        public bool Removeable { get { return !(this.Alive) && m_fDeathTime <= 0f; } }
 
         /// <summary>
         /// A blinded unit does not move; a slowed one moves at 10% speed, both scaled by
@@ -315,7 +315,7 @@ namespace Enemies
             m_vGroundedPosition = m_character.WorldPosition;
             m_character.Depth = (-1800 + spot * 200 + SceneRenderer.GetRand(0f, 50f)) / Game1.DepthDivisor;
             m_character.AnimSpeed = 1f;
-            m_iDeathTime = 1000;
+            m_fDeathTime = 1000;
         }
 
         public CharacterManager Character { get { return m_character; } }

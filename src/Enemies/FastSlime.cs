@@ -40,7 +40,7 @@ namespace Enemies
             {
                 if (m_fHealth <= 0)
                 {
-                    m_iDeathTime = 400;
+                    m_fDeathTime = 400;
                     m_character.SetAnimation(3, 200);
                     m_character.AnimSpeed = 2;
                 }

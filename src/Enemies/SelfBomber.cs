@@ -47,7 +47,7 @@ namespace Enemies
             // -999 health marks it as exploded so InternalDamage does not call Explode again; a
             // death time of -1 makes it removable right away.
             m_fHealth = -999f;
-            m_iDeathTime = -1f;
+            m_fDeathTime = -1f;
             
             for (int i = 0; i < 20; i++)
             {
@@ -115,7 +115,7 @@ namespace Enemies
             }
             if (m_fHealth <= 0)
             {
-                m_iDeathTime = -1f;
+                m_fDeathTime = -1f;
             }
             // Health at -999 or below means it has already exploded, which stops recursive
             // explosions.

@@ -49,7 +49,7 @@ namespace Enemies
                 // animation and its 400 ms timer.
                 if (m_fHealth <= 0)
                 {
-                    m_iDeathTime = 400;
+                    m_fDeathTime = 400;
                     m_character.SetAnimation((int)animType.Death, 200); 
                     m_character.AnimSpeed = 2;
                 }
