@@ -115,7 +115,7 @@ namespace Enemies
             upcomingBar.Position = new Vector2(SceneRenderer.GetScreenDim().X - upcomingBar.WidthScale/2, upcomingBar.Position.Y);
         }
 
-        List<EnemyUnit> bulletcreators = new List<EnemyUnit>(100);
+        List<EnemyUnit> m_lPendingUnits = new List<EnemyUnit>(100);
 
         public EnemyManager()
         {
@@ -397,7 +397,7 @@ namespace Enemies
                 m_bulletQueue[0].Character.Depth = (-1800 + row * 200)/PrototypeDefense.Game1.DepthDivisor;
                 // This defers adding to a row, because Createbullet and CreateSlime can be called
                 // while Update is enumerating the rows.
-                bulletcreators.Add(m_bulletQueue[0]);
+                m_lPendingUnits.Add(m_bulletQueue[0]);
                 m_bulletQueue.RemoveAt(0);
             }
         }
@@ -409,7 +409,7 @@ namespace Enemies
                 m_characterQueue[5][0].ResetState(row);
                 m_characterQueue[5][0].Initialize();
                 m_characterQueue[5][0].Position = pos;
-                bulletcreators.Add(m_characterQueue[5][0]);
+                m_lPendingUnits.Add(m_characterQueue[5][0]);
                 m_characterQueue[5].RemoveAt(0);
             }
         }
@@ -418,7 +418,7 @@ namespace Enemies
 
         public void Update(TimeTracker gameTime)
         {
-            bulletcreators.Clear();
+            m_lPendingUnits.Clear();
             if (!waitMode)
             {
                 spawnTimer += gameTime.ElapsedMilli;
@@ -542,7 +542,7 @@ namespace Enemies
             }
             
 
-            foreach (EnemyUnit unit in bulletcreators)
+            foreach (EnemyUnit unit in m_lPendingUnits)
             {
                 m_characters[unit.Row].Add(unit);
             }
