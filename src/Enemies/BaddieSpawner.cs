@@ -34,7 +34,7 @@ namespace Enemies
 		private int restTimer = 0;
 		public void SpawnEnemy()
 		{
-			m_manager.Createbullet(m_iRow, m_character.WorldPosition + new Vector2(-30, -60));
+			m_manager.CreateBullet(m_iRow, m_character.WorldPosition + new Vector2(-30, -60));
 		}
 
 		/// <summary>

@@ -388,14 +388,14 @@ namespace Enemies
         /// Does nothing when the pool of 50 bullets is empty. New bullets are only added to their
         /// row after the row loop in Update has finished.
         /// </summary>
-        public void Createbullet(int row, Vector2 pos)
+        public void CreateBullet(int row, Vector2 pos)
         {
             if (m_bulletQueue.Count > 0)
             {
                 m_bulletQueue[0].ResetState(row);
                 m_bulletQueue[0].Position = pos;
                 m_bulletQueue[0].Character.Depth = (-1800 + row * 200)/PrototypeDefense.Game1.DepthDivisor;
-                // This defers adding to a row, because Createbullet and CreateSlime can be called
+                // This defers adding to a row, because CreateBullet and CreateSlime can be called
                 // while Update is enumerating the rows.
                 m_lPendingUnits.Add(m_bulletQueue[0]);
                 m_bulletQueue.RemoveAt(0);
