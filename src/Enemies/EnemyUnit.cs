@@ -42,7 +42,7 @@ namespace Enemies
                 m_fSpeedModifier = 0.65f;
                 // Easy mode cuts health by 20% with truncation, for example 30 becomes 24; hard
                 // raises it by 10%.
-                health = (int)((float)health * 0.8f);
+                health = (int)(health * 0.8f);
             }
             else if (difficulty == 1)
             {
@@ -51,7 +51,7 @@ namespace Enemies
             else if (difficulty == 2)
             {
                 m_fSpeedModifier = 1.1f;
-                health = (int)((float)health * 1.1f);
+                health = (int)(health * 1.1f);
             }
             enemyManager = manager;
             m_fGoalFloatPosition = -1;
@@ -65,7 +65,7 @@ namespace Enemies
             m_character = new CharacterManager(outfit);
             m_character.SetAnimation(1, 0);
             // Spawns 200 units past the right screen edge, in lane Y = 250 + 60 * row.
-            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, (float)(250 + (i) * 60));
+            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, 250 + i * 60);
             m_vGroundedPosition = m_character.WorldPosition;
             // Each lane gets a 200-wide depth band with up to 50 of jitter, so units in the same
             // lane do not z-fight.
@@ -310,7 +310,7 @@ namespace Enemies
             m_iRow = spot;
             m_fHealth = m_fStartingHealth;
             m_character.SetAnimation(1, 0);
-            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, (float)(250 + (spot)*60));
+            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, 250 + spot * 60);
             m_character.WorldRotation = 0f;
             m_vGroundedPosition = m_character.WorldPosition;
             m_character.Depth = (-1800 + spot * 200 + SceneRenderer.GetRand(0f, 50f)) / Game1.DepthDivisor;

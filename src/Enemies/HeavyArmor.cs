@@ -86,7 +86,7 @@ namespace Enemies
           {
             m_character.SetAnimation(2, 200);
           }
-          atkTimer += (int)gameTime.ElapsedMilli;
+          atkTimer += gameTime.ElapsedMilli;
 
           // Hits land every 1000 / modifier ms, so a modifier of 2 hits every 500 ms for 35
           // damage. Subtracting instead of resetting keeps the leftover time, so the hit rate does

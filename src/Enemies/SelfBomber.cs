@@ -106,7 +106,7 @@ namespace Enemies
             {
                 if (m_fHealth < 0f)
                 {
-                    fDamage = Math.Max(0f, damageAmount + (float)m_fHealth);
+                    fDamage = Math.Max(0f, damageAmount + m_fHealth);
                 }
                 else
                 {
