@@ -121,12 +121,12 @@ namespace Enemies
 					}
 					else
 					{
-						int firstTimer = restTimer;
+						int lastRestTimer = restTimer;
 						restTimer += gameTime.ElapsedMilli;
 
 						// Fires only on the frame that crosses 500 ms, so one projectile per rest
 						// no matter the frame length.
-						if(firstTimer < 500 && restTimer >= 500)
+						if(lastRestTimer < 500 && restTimer >= 500)
 						{
 							SpawnEnemy();
 						}

@@ -65,8 +65,8 @@ namespace Enemies
                     m_fHealth = -999f;
                     // The bullet dies without a death delay.
                     m_fDeathTime = -1;
-                    int diffr = PrototypeDefense.Game1.GetDifficulty();
-                    if (diffr == 0)
+                    int difficulty = PrototypeDefense.Game1.GetDifficulty();
+                    if (difficulty == 0)
                     {
                         ally.Damage(10f, this);
                     }

@@ -39,10 +39,10 @@ namespace Enemies
 
             for (int i = 0; i < numParticles; i++)
             {
-                float random = SceneRenderer.GetRand(100f, 300f);
+                float force = SceneRenderer.GetRand(100f, 300f);
                 float angle = SceneRenderer.GetRand(0f, 2 * (float)Math.PI);
                 ParticleManager.GetParticle().Initialize(img, m_vGroundedPosition - new Vector2(0, 50),
-                    .8f, 1000, random * new Vector2((float)Math.Sin(angle), (float)Math.Cos(angle)),
+                    .8f, 1000, force * new Vector2((float)Math.Sin(angle), (float)Math.Cos(angle)),
                     true, Color.White, Color.White, 50, 100, false, Vector2.Zero);
             }
         }
