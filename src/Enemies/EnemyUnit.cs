@@ -182,7 +182,7 @@ namespace Enemies
                 }
 
                 fSpeedModifier *= m_fSpeedModifier;
-                m_vGroundedPosition -= fSpeedModifier * new Vector2(m_fSpeed * gameTime.FractionOfSecond, 0f); ;
+                m_vGroundedPosition -= fSpeedModifier * new Vector2(m_fSpeed * gameTime.FractionOfSecond, 0f);
                 m_character.WorldPosition = m_vGroundedPosition;
             }
         }

@@ -59,11 +59,11 @@ namespace Enemies
         }
         else
         {
-          return (damageAmount);
+          return damageAmount;
         }
       }
 
-      return (0);
+      return 0;
     }
 
     public override void InternalDraw(TimeTracker gameTime)

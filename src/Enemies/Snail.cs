@@ -20,7 +20,7 @@ namespace Enemies
         }
         public override int Type()
         {
-            return (1);
+            return 1;
         }
         public override void InternalDraw(TimeTracker gameTime)
         {
