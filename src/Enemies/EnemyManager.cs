@@ -288,8 +288,7 @@ namespace Enemies
                     shardRemoveList.Add(shard);
                     // The blast centre sits 95 units below the shard, and units are hit at most
                     // once per shard.
-                    List<EnemyUnit> ers = EnemiesInRange(shard.Position + offset, radius);
-                    foreach (EnemyUnit er in ers)
+                    foreach (EnemyUnit er in EnemiesInRange(shard.Position + offset, radius))
                     {
                         if (!unitsHitList.Contains(er))
                         {
