@@ -607,13 +607,13 @@ namespace Enemies
         }
 
         /// <summary>
-        /// Finds the nearest live, touchable enemy in row i ahead of startPos. Units that dodge
+        /// Finds the nearest live, touchable enemy in the row ahead of startPos. Units that dodge
         /// high are skipped unless includeLow is set. Returns null when there is none.
         /// </summary>
-        public EnemyUnit GetFrontEnemy(int i,float startPos, bool includeLow)
+        public EnemyUnit GetFrontEnemy(int row,float startPos, bool includeLow)
         {
             EnemyUnit retval = null;
-            foreach (EnemyUnit unit in m_characters[i])
+            foreach (EnemyUnit unit in m_characters[row])
             {
                 if (unit.Alive &&
                      !unit.Untouchable() &&
@@ -633,9 +633,9 @@ namespace Enemies
             return retval;
         }
 
-        public List<EnemyUnit> AllEnemies(int i)
+        public List<EnemyUnit> AllEnemies(int row)
         {
-            return m_characters[i];
+            return m_characters[row];
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Enemies
 
         public abstract int Type();
 
-        public EnemyUnit(int i, string outfit, int health, float worldScale, EnemyManager manager, bool isShadow)
+        public EnemyUnit(int row, string outfit, int health, float worldScale, EnemyManager manager, bool isShadow)
         {
             m_fStartingScale = worldScale;
             int difficulty = Game1.GetDifficulty();
@@ -59,17 +59,17 @@ namespace Enemies
             m_iSlowTimer = 0;
             m_iBlindTimer = 0;
             m_fSpeed = 200f;
-            m_iRow = i;
+            m_iRow = row;
             m_fStartingHealth = health;
             m_fHealth = health;
             m_character = new CharacterManager(outfit);
             m_character.SetAnimation(1, 0);
             // Spawns 200 units past the right screen edge, in lane Y = 250 + 60 * row.
-            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, 250 + i * 60);
+            m_character.WorldPosition = new Vector2(SceneRenderer.GetScreenDim().X + 200f, 250 + row * 60);
             m_vGroundedPosition = m_character.WorldPosition;
             // Each lane gets a 200-wide depth band with up to 50 of jitter, so units in the same
             // lane do not z-fight.
-            m_character.Depth = (-1800 + i * 200 + SceneRenderer.GetRand(0f, 50f)) / Game1.DepthDivisor;
+            m_character.Depth = (-1800 + row * 200 + SceneRenderer.GetRand(0f, 50f)) / Game1.DepthDivisor;
             m_character.Mirror = true;
             m_character.SetWorldScale(worldScale);
             m_character.RecalcPos();
@@ -196,18 +196,18 @@ namespace Enemies
         /// <summary>
         /// Slow stacks but is capped at 9000 ms, while Blind replaces the timer.
         /// </summary>
-        public void Slow(int i)
+        public void Slow(int ms)
         {
-            this.m_iSlowTimer += i;
+            this.m_iSlowTimer += ms;
             if (m_iSlowTimer > 9000)
             {
                 m_iSlowTimer = 9000;
             }
         }
 
-        public void Blind(int i)
+        public void Blind(int ms)
         {
-            this.m_iBlindTimer = i;
+            this.m_iBlindTimer = ms;
         }
 
         /// <summary>
