@@ -13,8 +13,7 @@ namespace Enemies
         private int atkTimer;
 
         /// <summary>
-        /// The base constructor is passed a speed of 140, and m_fSpeed is set to the same value
-        /// again.
+        /// The base constructor is passed a health of 140, and m_fSpeed is set to the same value.
         /// </summary>
         public Slime(int i, EnemyManager manager)
             : base(i, "outfits/enemies/slime/outfit", 140, .5f, manager, true)
