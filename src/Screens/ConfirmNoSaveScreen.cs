@@ -22,13 +22,13 @@ namespace Screens
         private RenderSprite m_characters;
         private CharacterManager m_science;
         private CharacterManager m_leader;
-        private RenderSprite backdropThing;
+        private RenderSprite m_backdrop;
         private bool m_bLoadedOptions;
         /// <summary>
         /// True until the first Draw, which runs the characters' draw update once before they are
         /// first drawn.
         /// </summary>
-        private bool b = true;
+        private bool m_bFirstDraw = true;
         public ConfirmNoSaveScreen()
             : base(false, false, false)
         {
@@ -65,16 +65,16 @@ namespace Screens
             m_characters = SpriteManager.GetSprite("images/menus/warRoom/characters", new Vector2(940f, 322f), -3f);
             m_ButtonManager = new ButtonManager();
 
-            backdropThing = SpriteManager.GetSprite("images/menus/blankbutton", SceneRenderer.GetScreenDim() / 2f - new Vector2(0, 120), 0);
+            m_backdrop = SpriteManager.GetSprite("images/menus/blankbutton", SceneRenderer.GetScreenDim() / 2f - new Vector2(0, 120), 0);
             // The backing panel is four button widths wide and two tall, behind the three lines of
             // text.
-            backdropThing.SurfaceScale = new Vector2(backdropThing.SurfaceScale.X * 4, backdropThing.SurfaceScale.Y * 2);
+            m_backdrop.SurfaceScale = new Vector2(m_backdrop.SurfaceScale.X * 4, m_backdrop.SurfaceScale.Y * 2);
 
-            RenderSprite i = SpriteManager.GetSprite("images/menus/blankbutton", default(Vector2), 0.5f);
-            m_ButtonManager.AddButton(new BouncyButton(SceneRenderer.GetScreenDim() / 2f - new Vector2(0, 20), i, "CONTINUE", StartGame, new Vector2(1f, 0f)));
-            i = SpriteManager.GetSprite("images/menus/blankbutton", default(Vector2), 0.5f);
+            RenderSprite spr = SpriteManager.GetSprite("images/menus/blankbutton", default(Vector2), 0.5f);
+            m_ButtonManager.AddButton(new BouncyButton(SceneRenderer.GetScreenDim() / 2f - new Vector2(0, 20), spr, "CONTINUE", StartGame, new Vector2(1f, 0f)));
+            spr = SpriteManager.GetSprite("images/menus/blankbutton", default(Vector2), 0.5f);
             // CANCEL is given only an offset and takes its place from CONTINUE, 20 pixels apart.
-            m_ButtonManager.AddButton(new BouncyButton(new Vector2(0, 20), i, "CANCEL", ResetController, new Vector2(1f, 0f)));
+            m_ButtonManager.AddButton(new BouncyButton(new Vector2(0, 20), spr, "CANCEL", ResetController, new Vector2(1f, 0f)));
 
             m_ButtonManager.Enter();
 
@@ -98,7 +98,7 @@ namespace Screens
         public override void Draw(TimeTracker gameTime)
         {
 
-            backdropThing.Draw(gameTime);
+            m_backdrop.Draw(gameTime);
             String title = "Unable to access storage device.";
             SceneRenderer.DrawString(fonts.MenuMedium, title, SceneRenderer.GetScreenDim() / 2f - new Vector2(SceneRenderer.GetStringWidth(fonts.MenuMedium, title) / 2f, 180), Color.Black);
             title = "If you continue your progress will not be saved.";
@@ -107,11 +107,11 @@ namespace Screens
             SceneRenderer.DrawString(fonts.MenuMedium, title, SceneRenderer.GetScreenDim() / 2f - new Vector2(SceneRenderer.GetStringWidth(fonts.MenuMedium, title) / 2f, 100), Color.Black);
 
             // Runs once so both characters have a posed frame before the first real Update.
-            if (b)
+            if (m_bFirstDraw)
             {
                 m_science.DrawUpdater(gameTime);
                 m_leader.DrawUpdater(gameTime);
-                b = false;
+                m_bFirstDraw = false;
             }
             m_science.Draw(gameTime);
             m_leader.Draw(gameTime);
