@@ -17,7 +17,7 @@ namespace Screens
     /// </summary>
     public class DanceScreen : Screen
     {
-        private List<Skeleton.CharacterManager> m_characers;
+        private List<Skeleton.CharacterManager> m_characters;
         private RenderSprite m_bg;
 
         public DanceScreen()
@@ -27,33 +27,33 @@ namespace Screens
             // load.
             MusicPlayer.Mp3MusicPlayer.Initialize("music/audionaughtix/techtalk", true, false);
 
-            m_characers = new List<Skeleton.CharacterManager>();
+            m_characters = new List<Skeleton.CharacterManager>();
             m_bg = SpriteManager.GetSprite("images/backdrops/bg", SceneRenderer.GetScreenDim() / 2f, 0f);
             
             // Characters sit 200 pixels apart on the same row at y 460, from x 200 to x 1200.
-            m_characers.Add(new Skeleton.CharacterManager("outfits/enemies/alien/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(200, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/enemies/alien/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(200, 460);
+            m_characters.Last().SetAnimation(0, 0);
             
-            m_characers.Add(new Skeleton.CharacterManager("outfits/enemies/bull/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(400, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/enemies/bull/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(400, 460);
+            m_characters.Last().SetAnimation(0, 0);
             
-            m_characers.Add(new Skeleton.CharacterManager("outfits/allies/laser/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(600, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/allies/laser/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(600, 460);
+            m_characters.Last().SetAnimation(0, 0);
                         
-            m_characers.Add(new Skeleton.CharacterManager("outfits/allies/pizza/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(800, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/allies/pizza/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(800, 460);
+            m_characters.Last().SetAnimation(0, 0);
            
-            m_characers.Add(new Skeleton.CharacterManager("outfits/allies/pyro/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(1000, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/allies/pyro/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(1000, 460);
+            m_characters.Last().SetAnimation(0, 0);
            
-            m_characers.Add(new Skeleton.CharacterManager("outfits/enemies/bigAlien/outfit"));
-            m_characers.Last().WorldPosition = new Vector2(1200, 460);
-            m_characers.Last().SetAnimation(0, 0);
+            m_characters.Add(new Skeleton.CharacterManager("outfits/enemies/bigAlien/outfit"));
+            m_characters.Last().WorldPosition = new Vector2(1200, 460);
+            m_characters.Last().SetAnimation(0, 0);
          
 
         }
@@ -63,12 +63,12 @@ namespace Screens
 
             m_bg.Draw(gameTime);
 
-            for (int i = 0; i < m_characers.Count(); i++)
+            for (int i = 0; i < m_characters.Count(); i++)
             {
                 // DrawUpdater runs before Draw so each character's pose has advanced before it is
                 // rendered in this frame.
-                m_characers[i].DrawUpdater(gameTime);
-                m_characers[i].Draw(gameTime);
+                m_characters[i].DrawUpdater(gameTime);
+                m_characters[i].Draw(gameTime);
             }
        
         }
@@ -88,7 +88,7 @@ namespace Screens
             int index = ControlManager.GetControlKeyIndex(ControlManager.ActiveMenuIndex);
             if (index >= 0)
             {
-                foreach (Skeleton.CharacterManager c in m_characers)
+                foreach (Skeleton.CharacterManager c in m_characters)
                 {
                     // Every character gets the same animation index, which keeps the whole row
                     // dancing in step.
