@@ -1,7 +1,4 @@
-#region USINGZ
-
-using System;
-using System.Collections.Generic;
+#region Using Statements
 
 using System;
 using System.Collections.Generic;
