@@ -423,9 +423,9 @@ namespace Screens {
                             foreach (AllyUnit unit in units) {
                                 unit.Damage(200, null);
                                 for (int i = 0; i < 10; i++) {
-                                    float tempRand = SceneRenderer.GetRand(100, 300);
-                                    float tempRand2 = SceneRenderer.GetRand(0, (float)(2 * Math.PI));
-                                    ParticleManager.GetParticle().Initialize(particleImg, unit.Position - new Vector2(0, 50), .8f, 1000, tempRand * new Vector2((float)Math.Sin(tempRand2), (float)Math.Cos(tempRand2)), true, Color.White, Color.White, 50, 100, false, new Vector2());
+                                    float magn = SceneRenderer.GetRand(100, 300);
+                                    float dir = SceneRenderer.GetRand(0, (float)(2 * Math.PI));
+                                    ParticleManager.GetParticle().Initialize(particleImg, unit.Position - new Vector2(0, 50), .8f, 1000, magn * new Vector2((float)Math.Sin(dir), (float)Math.Cos(dir)), true, Color.White, Color.White, 50, 100, false, new Vector2());
                                 }
                             }
                         }

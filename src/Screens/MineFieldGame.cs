@@ -258,12 +258,12 @@ namespace Screens
 								for (int j = 0; j < 10; j++)
 								{
 									float randDistance = SceneRenderer.GetRand(100, 300);
-									float rand = SceneRenderer.GetRand(0, 6.2832f);
+									float dir = SceneRenderer.GetRand(0, 6.2832f);
 									ParticleManager.GetParticle().Initialize(particleSprite,
 																			 au.Position - new Vector2(0, 50),
 																			 0.8f,
 																			 1000,
-																			 randDistance * new Vector2((float)Math.Sin(rand), (float)Math.Cos(rand)),
+																			 randDistance * new Vector2((float)Math.Sin(dir), (float)Math.Cos(dir)),
 																			 true,
 																			 Color.White,
 																			 Color.White,
