@@ -268,11 +268,11 @@ namespace Screens
             }
             string instrumentText = "";
             // Controller types 0 and 3 are both described as a guitar.
-            if (ControlManager.ControllerType() == 0 || ControlManager.ControllerType() == 3)
+            if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOX || ControlManager.ControllerType() == ControllerTypes.CONT_XBOXOMNI)
             {
                 instrumentText = " I'm playing using a guitar!";
             }
-            else if (ControlManager.ControllerType() == 1)
+            else if (ControlManager.ControllerType() == ControllerTypes.CONT_XBOXDRUM)
             {
                 instrumentText = " I'm playing using my drum kit!";
             }

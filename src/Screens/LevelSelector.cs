@@ -36,7 +36,7 @@ namespace Screens
         {
             // Controller type 4 gets keyboard key images instead of gamepad face buttons for the
             // hints.
-            if (ControlManager.ControllerType() != 4)
+            if (ControlManager.ControllerType() != ControllerTypes.CONT_XBOXKEYBOARD)
             {
                 m_backButton = SpriteManager.GetSprite("images/Buttons-Small/small_face_b", new Vector2(1000f, 620f), 1f);
             }
@@ -46,7 +46,7 @@ namespace Screens
             }
             m_backButtonText = "Go Back";
 
-            if (ControlManager.ControllerType() != 4)
+            if (ControlManager.ControllerType() != ControllerTypes.CONT_XBOXKEYBOARD)
             {
                 m_DifficultyButton = SpriteManager.GetSprite("images/Buttons-Small/small_face_X", new Vector2(870f, 450f), 1f);
             }

@@ -46,13 +46,13 @@ namespace Screens
         {
             // Controller type 4 gets keyboard key prompts; every other type gets gamepad
             // face-button prompts.
-            if (ControlManager.ControllerType() != 4)
+            if (ControlManager.ControllerType() != ControllerTypes.CONT_XBOXKEYBOARD)
                 m_itemButton = SpriteManager.GetSprite("images/Buttons-Small/small_face_x", new Vector2(900, 600), 1.0f);
             else
                 m_itemButton = SpriteManager.GetSprite("images/keyboardButtons/enter", new Vector2(900, 600), 1.0f);
             m_itemButtonText = "Select Armor";
 
-            if (ControlManager.ControllerType() != 4)
+            if (ControlManager.ControllerType() != ControllerTypes.CONT_XBOXKEYBOARD)
                 m_returnButton = SpriteManager.GetSprite("images/Buttons-Small/small_back", new Vector2(900, 630), 1.0f);
             else
                 m_returnButton = SpriteManager.GetSprite("images/keyboardButtons/esc", new Vector2(900, 630), 1.0f);
