@@ -196,7 +196,7 @@ namespace Screens
             foreach (RenderSprite spr in trophyGfx)
             {
                 // Sprites fade in over about one second, with alpha clamped at 1.
-                spr.Alpha += (float)gameTime.FractionOfSecond;
+                spr.Alpha += gameTime.FractionOfSecond;
                 if (spr.Alpha > 1)
                 {
                     spr.Alpha = 1;

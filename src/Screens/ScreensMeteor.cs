@@ -287,7 +287,7 @@ namespace Screens
             removeList.Clear();
             m_RateManager.Update(gameTime);
             int timeLeft = m_RateManager.EndTime - m_RateManager.CurTimer;
-            float timeLeftF = (float)timeLeft / 1000f;
+            float timeLeftF = timeLeft / 1000f;
             // The ending is decided only once. m_bEndingLevel stops a second result screen from
             // being pushed on later frames.
             if (timeLeftF <= 0f && !m_bEndingLevel)
