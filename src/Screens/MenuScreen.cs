@@ -45,7 +45,7 @@ namespace Screens
 
         int m_iLevelLoad = 0;
 
-        bool m_bSelectingWeapon = false;
+        bool m_bSelectingController = false;
         bool m_bSelectingDifficulty = false;
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace Screens
 
         public void Challenge()
         {
-            m_bSelectingWeapon = true;
+            m_bSelectingController = true;
             m_iLevelLoad = Game1.GetCurrentLevel();
             waitTime = 500;
             m_bChallenge = true;
@@ -258,21 +258,21 @@ namespace Screens
         public void SetEasy()
         {
             m_bSelectingDifficulty = false;
-            m_bSelectingWeapon = true;
+            m_bSelectingController = true;
             Game1.SetDifficulty(0);
         }
 
         public void SetNormal()
         {
             m_bSelectingDifficulty = false;
-            m_bSelectingWeapon = true;
+            m_bSelectingController = true;
             Game1.SetDifficulty(1);
         }
 
         public void SetHard()
         {
             m_bSelectingDifficulty = false;
-            m_bSelectingWeapon = true;
+            m_bSelectingController = true;
             Game1.SetDifficulty(2);
         }
 
@@ -340,7 +340,7 @@ namespace Screens
 
         public void LoadRound()
         {
-            m_bSelectingWeapon = true;
+            m_bSelectingController = true;
             m_iLevelLoad = Game1.GetCurrentLevel();
             waitTime = 500;
         }
@@ -363,7 +363,7 @@ namespace Screens
             {
                 m_ButtonManagerDifficulty.Draw(gameTime);
             }
-            else if (m_bSelectingWeapon)
+            else if (m_bSelectingController)
             {
                 m_ButtonManagerControls.Draw(gameTime);
             }
@@ -394,7 +394,7 @@ namespace Screens
             // could land on a button that is still moving.
             if (waitTime <= 0 && !m_ButtonManager.IsMoving() && !m_ButtonManagerControls.IsMoving() && !m_ButtonManagerDifficulty.IsMoving())
             {
-                if (!m_bRoundActive && !m_bSelectingWeapon && !m_bSelectingDifficulty && !m_bConfirming)
+                if (!m_bRoundActive && !m_bSelectingController && !m_bSelectingDifficulty && !m_bConfirming)
                 {
                     m_ButtonManager.HandleInput(gameTime);
                 }
@@ -409,7 +409,7 @@ namespace Screens
                         m_bSelectingDifficulty = false;
                     }
                 }
-                else if (m_bSelectingWeapon)
+                else if (m_bSelectingController)
                 {
                     m_ButtonManagerControls.HandleInput(gameTime);
 
@@ -418,7 +418,7 @@ namespace Screens
                     {
                         // Backing out of the controller choice also clears the challenge flag, so
                         // a later normal load does not open the challenge screen.
-                        m_bSelectingWeapon = false;
+                        m_bSelectingController = false;
                         m_bChallenge = false;
                     }
                 }
