@@ -359,69 +359,69 @@ namespace Screens
             // next window.
             if (m_RateManager.InRange() && !m_RateManager.IsMarked())
             {
-                int stateP = ControlManager.GetControlKeyIndex(ControlManager.ActiveMenuIndex);
+                int keyIndex = ControlManager.GetControlKeyIndex(ControlManager.ActiveMenuIndex);
                 
                 //switch
                 if(ControlManager.ControllerType() == 1)
                 {
-                    if (stateP == 0)
+                    if (keyIndex == 0)
                     {
-                        stateP = 1;
+                        keyIndex = 1;
                     }
-                    else if (stateP == 1)
+                    else if (keyIndex == 1)
                     {
-                        stateP = 2;
+                        keyIndex = 2;
                     }
-                    else if (stateP == 2)
+                    else if (keyIndex == 2)
                     {
-                        stateP = 3;
+                        keyIndex = 3;
                     }
-                    else if (stateP == 3)
+                    else if (keyIndex == 3)
                     {
-                        stateP = 0;
+                        keyIndex = 0;
                     }
                 }
                 else if(ControlManager.ControllerType() == 2)
                 {
-                    if (stateP == 0)
+                    if (keyIndex == 0)
                     {
-                        stateP = 3;
+                        keyIndex = 3;
                     }
-                    else if (stateP == 1)
+                    else if (keyIndex == 1)
                     {
-                        stateP = 2;
+                        keyIndex = 2;
                     }
-                    else if (stateP == 2)
+                    else if (keyIndex == 2)
                     {
-                        stateP = 0;
+                        keyIndex = 0;
                     }
-                    else if (stateP == 3)
+                    else if (keyIndex == 3)
                     {
-                        stateP = 1;
+                        keyIndex = 1;
                     }
                 }
                 else if(ControlManager.ControllerType() == 3)
                 {
-                    if (stateP == 0)
+                    if (keyIndex == 0)
                     {
-                        stateP = 3;
+                        keyIndex = 3;
                     }
-                    else if (stateP == 1)
+                    else if (keyIndex == 1)
                     {
-                        stateP = 2;
+                        keyIndex = 2;
                     }
-                    else if (stateP == 2)
+                    else if (keyIndex == 2)
                     {
-                        stateP = 1;
+                        keyIndex = 1;
                     }
-                    else if (stateP == 3)
+                    else if (keyIndex == 3)
                     {
-                        stateP = 0;
+                        keyIndex = 0;
                     }
                 }
 
                 // A press outside 0 to 3 is not a colour and does not use up the beat.
-                if (stateP >= 0 && stateP < 4)
+                if (keyIndex >= 0 && keyIndex < 4)
                 {
                     m_RateManager.Mark();
                     int offset = 0;
@@ -429,22 +429,22 @@ namespace Screens
                     {
                         // One press strips the outer layer from every active meteor showing that
                         // colour.
-                        if (m_lActiveMeteors[i].VisibleColorIndex() == stateP)
+                        if (m_lActiveMeteors[i].VisibleColorIndex() == keyIndex)
                         {
                             Color c = Color.White;
                             //create damaging beam
-                            if (stateP == 0)
+                            if (keyIndex == 0)
                             {
                                 ParticleManager.GetParticle().Initialize(m_beam1, m_lActiveMeteors[i].Position + new Vector2(0, m_beam1.Width / 2), -7, 400, new Vector2(), true, Color.Lime, Color.Lime, 1280, 1280, true, new Vector2(), (float)Math.PI / 2f, 0f);
                                 c = Color.Lime;
                             }
                             else
-                            if (stateP == 1)
+                            if (keyIndex == 1)
                             {
                                 ParticleManager.GetParticle().Initialize(m_beam2, m_lActiveMeteors[i].Position + new Vector2(0, m_beam1.Width / 2), -7, 400, new Vector2(), true, Color.White, Color.White, 1280, 1280, true, new Vector2(), (float)Math.PI / 2f, 0f);
                                 c = Color.Red;
                             }
-                            else if (stateP == 2)
+                            else if (keyIndex == 2)
                             {
                                 bool back = false;
                                 for (int y = 760; y > m_lActiveMeteors[i].Position.Y; y -= 20)
@@ -454,7 +454,7 @@ namespace Screens
                                 }
                                 c = Color.Yellow;
                             }
-                            else if (stateP == 3)
+                            else if (keyIndex == 3)
                             {
                                 ParticleManager.GetParticle().Initialize(m_beam1, m_lActiveMeteors[i].Position + new Vector2(0, m_beam1.Width / 2), -7, 400, new Vector2(), true, Color.White, Color.White, 1280, 1280, true, new Vector2(), (float)Math.PI / 2f, 0f);
                                 c = Color.Blue;
