@@ -61,10 +61,10 @@ namespace Screens
             // With none of items 1 to 4 in stock, the armour prompt is hidden by zero alpha. Draw
             // skips it at that alpha, and HandleInput makes the same stock check before opening
             // the item screen.
-            if (Game1.GetItemCount(001) <= 0
-                && Game1.GetItemCount(002) <= 0
-                && Game1.GetItemCount(003) <= 0
-                && Game1.GetItemCount(004) <= 0)
+            if (Game1.GetItemCount(1) <= 0
+                && Game1.GetItemCount(2) <= 0
+                && Game1.GetItemCount(3) <= 0
+                && Game1.GetItemCount(4) <= 0)
                 m_itemButton.Alpha = 0.0f;
 
             m_manager = manager;
@@ -375,10 +375,10 @@ namespace Screens
                 if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.X)
                     || ControlManager.KeyPressed(Keys.Enter))
                 {
-                    if (Game1.GetItemCount(001) > 0 ||
-                         Game1.GetItemCount(002) > 0 ||
-                         Game1.GetItemCount(003) > 0 ||
-                         Game1.GetItemCount(004) > 0)
+                    if (Game1.GetItemCount(1) > 0 ||
+                         Game1.GetItemCount(2) > 0 ||
+                         Game1.GetItemCount(3) > 0 ||
+                         Game1.GetItemCount(4) > 0)
                         new ItemSelectScreen();
                 }
                 else
