@@ -87,10 +87,6 @@ namespace Screens
                             // averaged value is what Draw shows.
                             m_lDistList.Add(m_rateManager.TransitionTime - m_rateManager.CurTimer);
                             m_lTimeList.Add(m_rateManager.TransitionTime);
-                            if (m_lDistList.Count > 30)
-                            {
-                                float fTestDist = m_lDistList[0];
-                            }
                             m_rateManager.Mark();
                         }
                         else
