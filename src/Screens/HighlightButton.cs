@@ -44,8 +44,8 @@ namespace Screens
 
         public override void Activate()
         {
-            SoundEffect cashin = SoundManager.GetSoundEffect("sounds/menus/select");
-            SoundManager.AddSoundToPlay(cashin, .5f, 0, 0);
+            SoundEffect snd = SoundManager.GetSoundEffect("sounds/menus/select");
+            SoundManager.AddSoundToPlay(snd, .5f, 0, 0);
             // Plays the select sound before the callback; the callback must not be null.
             m_activation();
         }
