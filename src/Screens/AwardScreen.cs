@@ -71,29 +71,29 @@ namespace Screens
 
             bool[] trophies = Game1.GetTrophies();
             // If we've gotten all the other trophies and every level is won on hard, give the big award!
-            bool hardPlayed = true;
+            bool allOtherTrophies = true;
             // The last slot is the final trophy, so only the slots before it are checked.
             for (int i = 0; i < trophies.Count() - 1; ++i)
             {
                 if (!trophies[i])
                 {
-                    hardPlayed = false;
+                    allOtherTrophies = false;
                 }
             }
-            if (hardPlayed)
+            if (allOtherTrophies)
             {
                 int[] amountsWon = Game1.GetLevelsWon();
-                bool twoLevelsWon = true;
+                bool allWonOnHard = true;
                 // Every level must hold a value of at least 2, which the comment above links to a
                 // win on hard.
                 for (int j = 0; j < amountsWon.Count(); ++j)
                 {
                     if (amountsWon[j] < 2)
                     {
-                        twoLevelsWon = false;
+                        allWonOnHard = false;
                     }
                 }
-                if (twoLevelsWon)
+                if (allWonOnHard)
                 {
                     ActivateTrophy(trophies.Count() - 1);
                 }
