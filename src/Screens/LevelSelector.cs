@@ -193,16 +193,16 @@ namespace Screens
             }
             String levelWon = "Not yet passed";
             // The same win record values as the buttons; other values read as not yet passed.
-            int wonIndex = Game1.GetLevelsWon()[GetIndex()];
-            if (wonIndex == 0)
+            int wonDifficulty = Game1.GetLevelsWon()[GetIndex()];
+            if (wonDifficulty == 0)
             {
                 levelWon = "Won on Easy";
             }
-            else if (wonIndex == 1)
+            else if (wonDifficulty == 1)
             {
                 levelWon = "Won on Normal";
             }
-            else if (wonIndex == 2)
+            else if (wonDifficulty == 2)
             {
                 levelWon = "Won on Hard";
             }
