@@ -293,15 +293,15 @@ namespace Screens
 
         public void StartRound()
         {
-            int temp;
+            int itemCount;
             // Zero means no armor; one item of that id is spent per round start, including
             // restarts, and never goes below zero.
             if (armor != 0)
             {
-                temp = Game1.GetItemCount(armor);
-                if (temp > 0)
+                itemCount = Game1.GetItemCount(armor);
+                if (itemCount > 0)
                 {
-                    Game1.SetItemCount(armor, temp - 1);
+                    Game1.SetItemCount(armor, itemCount - 1);
                     Game1.SaveGlobalOptions();
                 }
             }
