@@ -43,7 +43,7 @@ namespace Screens
             m_lActivatedButtons = new List<int>();
 
             // The keys 0 to 4 line up with the item indices that the Game1.GetItemCount calls and
-            // the SetWeapon handlers use.
+            // the SetArmor handlers use.
             m_names = new Dictionary<int, string>(4);
             m_descs = new Dictionary<int, string>(4);
 
@@ -170,7 +170,7 @@ namespace Screens
             m_curCharacter.SetAnimation(0, 0);
         }
 
-        public void SetWeapon(int i)
+        public void SetArmor(int i)
         {
             // The chosen item index goes back to the caller as the PopScreen result string.
             Game1.PopScreen(i.ToString());
@@ -199,23 +199,23 @@ namespace Screens
        
         public void SetNoArmor()
         {
-            SetWeapon(0);
+            SetArmor(0);
         }
         public void SetCutouts()
         {
-            SetWeapon(1);
+            SetArmor(1);
         }
         public void SetBombRow()
         {
-            SetWeapon(2);
+            SetArmor(2);
         }
         public void SetBullHelm()
         {
-            SetWeapon(3);
+            SetArmor(3);
         }
         public void SetArmorHelm()
         {
-            SetWeapon(4);
+            SetArmor(4);
         }
 
         public override void Draw(TimeTracker gameTime)
