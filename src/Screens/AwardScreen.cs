@@ -239,7 +239,7 @@ namespace Screens
             {
                 PrototypeDefense.Game1.PopScreen("Exit");
                 PrototypeDefense.Game1.SaveGlobalOptions();
-                FinalWinScreen s = new FinalWinScreen();
+                new FinalWinScreen();
                 
             }
         }
