@@ -19,7 +19,7 @@ namespace Player
         /// Grid of units indexed [row, column]; rows are lanes 0-4, columns 0-3 match the weapon
         /// slots and column 4 holds the optional armor row.
         /// </summary>
-        private AllyUnit[,] m_character;
+        private AllyUnit[,] m_units;
         private AllyControlManager m_control;
         private EnemyManager m_enemyManager;
         private int m_iAttackIndex;
@@ -52,7 +52,7 @@ namespace Player
             // column index.
             m_iAttackIndex = -1;
             m_control = control;
-            m_character = new AllyUnit[5, 5];
+            m_units = new AllyUnit[5, 5];
         }
 
         public void SetRateManager(RateManager manager)
@@ -84,16 +84,16 @@ namespace Player
         {
             if (m_bOneRowOneCol)
             {
-                m_character[i, i] = new AllyUnit(i, i, health, outfit, armor);
+                m_units[i, i] = new AllyUnit(i, i, health, outfit, armor);
                 // Reads [0, 0], so in one-per-row-col mode column 0 must be created first; every
                 // unit then shares its X and keeps its own lane Y.
-                m_character[i, i].Position = new Vector2(m_character[0, 0].Position.X, m_character[i, i].Position.Y);
+                m_units[i, i].Position = new Vector2(m_units[0, 0].Position.X, m_units[i, i].Position.Y);
             }
             else
             {
                 for (int row = 0; row < 5; row++)
                 {
-                    m_character[row, i] = new AllyUnit(row, i, health, outfit, armor);
+                    m_units[row, i] = new AllyUnit(row, i, health, outfit, armor);
                 }
             }
         }
@@ -169,14 +169,14 @@ namespace Player
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    m_character[i, 4] = new AllyUnit(i, 4, 100f, "outfits/enemies/cardboard/outfit", armor);
+                    m_units[i, 4] = new AllyUnit(i, 4, 100f, "outfits/enemies/cardboard/outfit", armor);
                 }
             }
             else if (armor == 2)
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    m_character[i, 4] = new AllyUnit(i, 4, 100f, "outfits/others/bombrow/outfit", armor);
+                    m_units[i, 4] = new AllyUnit(i, 4, 100f, "outfits/others/bombrow/outfit", armor);
                 }
             }
         }
@@ -191,9 +191,9 @@ namespace Player
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    if (m_character[i, j] != null)
+                    if (m_units[i, j] != null)
                     {
-                        m_character[i, j].Draw(gameTime);
+                        m_units[i, j].Draw(gameTime);
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace Player
                 shiftUnitIndexes.Add(0);
                 for (int j = 0; j < 5; j++)
                 {
-                    if (m_character[j, i] != null && m_character[j, i].Alive)
+                    if (m_units[j, i] != null && m_units[j, i].Alive)
                     {
                         shiftWeaponCounts[i]++;
                     }
@@ -266,13 +266,13 @@ namespace Player
                     {
                         // Skips empty or dead slots. The count check above keeps this index inside
                         // the 5 rows.
-                        while (m_character[shiftUnitIndexes[j], j] == null || !m_character[shiftUnitIndexes[j], j].Alive)
+                        while (m_units[shiftUnitIndexes[j], j] == null || !m_units[shiftUnitIndexes[j], j].Alive)
                         {
                             shiftUnitIndexes[j]++;
                         }
                         // MoveTo only changes the unit's target lane; Update later moves the unit
                         // to its new grid row.
-                        m_character[shiftUnitIndexes[j], j].MoveTo(i);
+                        m_units[shiftUnitIndexes[j], j].MoveTo(i);
                         shiftUnitIndexes[j]++;
                     }
                 }
@@ -285,9 +285,9 @@ namespace Player
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    if (m_character[j, i] != null)
+                    if (m_units[j, i] != null)
                     {
-                        m_character[j, i].Action(0);
+                        m_units[j, i].Action(0);
                     }
                 }
             }
@@ -302,10 +302,10 @@ namespace Player
                 bool foundSomeone = false;
                 for (int j = 0; j < 5; j++)
                 {
-                    if (m_character[j, i] != null)
+                    if (m_units[j, i] != null)
                     {
                         foundSomeone = true;
-                        m_character[j, i].SetResized(scale);
+                        m_units[j, i].SetResized(scale);
                     }
                 }
                 // A weapon column with no units left is disabled.
@@ -321,7 +321,7 @@ namespace Player
                 {
                     for (int j = 0; j < 5; j++)
                     {
-                        if (m_character[j, i] != null) m_character[j, i].Action(0);
+                        if (m_units[j, i] != null) m_units[j, i].Action(0);
                     }
                 }
             }
@@ -333,18 +333,18 @@ namespace Player
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    if (m_character[i, j] != null)
+                    if (m_units[i, j] != null)
                     {
-                        m_character[i, j].Update(gameTime);
-                        if (i != m_character[i, j].VerticalPosition)
+                        m_units[i, j].Update(gameTime);
+                        if (i != m_units[i, j].VerticalPosition)
                         {
                             needToFix = true;
                         }
-                        if (!m_character[i, j].Alive)
+                        if (!m_units[i, j].Alive)
                         {
                             // Dead units are dropped here, which is why Shift and the other
                             // lookups null-check.
-                            m_character[i, j] = null;
+                            m_units[i, j] = null;
                         }
                     }
                 }
@@ -358,14 +358,14 @@ namespace Player
                     // back in place.
                     for (int j = 0; j < 4; j++)
                     {
-                        if (m_character[i, j] != null)
+                        if (m_units[i, j] != null)
                         {
-                            newCharacters[m_character[i, j].VerticalPosition, j] = m_character[i, j];
+                            newCharacters[m_units[i, j].VerticalPosition, j] = m_units[i, j];
                         }
                     }
-                    newCharacters[i, 4] = m_character[i, 4];
+                    newCharacters[i, 4] = m_units[i, 4];
                 }
-                m_character = newCharacters;
+                m_units = newCharacters;
             }
         }
 
@@ -429,25 +429,25 @@ namespace Player
                     // the armor column is not touched.
                     for (int j = 0; j < 4; j++)
                     {
-                        if (m_character[i, j] != null)
+                        if (m_units[i, j] != null)
                         {
                             if (j < weapIndex)
                             {
-                                m_character[i, j].Action(0);
+                                m_units[i, j].Action(0);
                             }
                             if (j == weapIndex)
                             {
-                                m_character[i, j].Action(2);
+                                m_units[i, j].Action(2);
                             }
                             if (j > weapIndex)
                             {
-                                m_character[i, j].Action(1);
+                                m_units[i, j].Action(1);
                             }
                         }
                     }
-                    if (m_character[i, weapIndex] != null)
+                    if (m_units[i, weapIndex] != null)
                     {
-                        Vector2 characterPos = m_character[i, weapIndex].Position - new Vector2(0f, 50f);
+                        Vector2 characterPos = m_units[i, weapIndex].Position - new Vector2(0f, 50f);
                         // Combo is capped at 10, so the modifier is 0.25 times the combo, at most
                         // 2.5; a combo of 0 gives a modifier of 0.
                         if (m_iCombo > 10)
@@ -457,7 +457,7 @@ namespace Player
                         float strengthMod = (1f + 0.25f * m_iCombo) - 1f;
 
                         // The hit Y is 50 below the fire point, back at the unit's own position.
-                        m_weapons[weapIndex].Fire(m_character[i, weapIndex], characterPos, characterPos.Y + 50f, i, 0f, strengthMod * m_control.LastDistToCenter);
+                        m_weapons[weapIndex].Fire(m_units[i, weapIndex], characterPos, characterPos.Y + 50f, i, 0f, strengthMod * m_control.LastDistToCenter);
                     }
                 }
             }
@@ -471,9 +471,9 @@ namespace Player
         {
             for (int i = 4; i >= 0; i--)
             {
-                if (m_character[row, i] != null && m_character[row, i].Position.X < startPos)
+                if (m_units[row, i] != null && m_units[row, i].Position.X < startPos)
                 {
-                    return m_character[row, i];
+                    return m_units[row, i];
                 }
             }
             return null;
@@ -489,7 +489,7 @@ namespace Player
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    AllyUnit unit = m_character[i, j];
+                    AllyUnit unit = m_units[i, j];
                     if (unit != null)
                     {
                         if ((unit.Position - pos).Length() < radius)
@@ -511,9 +511,9 @@ namespace Player
             unitsInRange.Clear();
             for (int i = 0; i < 5; i++)
             {
-                if (m_character[row, i] != null)
+                if (m_units[row, i] != null)
                 {
-                    unitsInRange.Add(m_character[row, i]);
+                    unitsInRange.Add(m_units[row, i]);
                 }
             }
             return unitsInRange;
