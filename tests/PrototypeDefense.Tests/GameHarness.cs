@@ -17,6 +17,14 @@ namespace PrototypeDefense.Tests
         public Game1 Game { get; private set; }
         public string SaveRoot { get; private set; }
 
+        /// <summary>
+        /// The options files saved anywhere under the save root, none while it isn't made.
+        /// </summary>
+        public string[] SaveFiles()
+        {
+            return Directory.Exists(SaveRoot) ? Directory.GetFiles(SaveRoot, "GameOptions.sav", SearchOption.AllDirectories) : new string[0];
+        }
+
         private readonly object m_platform;
         private readonly MethodInfo m_pumpEvents;
 

@@ -136,7 +136,7 @@ namespace PrototypeDefense.Tests
 
                 Assert.Equal(2, Game1.GetDifficulty());
                 Assert.Equal(ControllerTypes.CONT_XBOX, ControlManager.ControllerType());
-                Assert.Single(Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories));
+                Assert.Single(h.SaveFiles());
             }
         }
 

@@ -262,8 +262,8 @@ namespace PrototypeDefense.Tests
                 }
                 Assert.Equal(20, Mp3MusicPlayer.SecondaryOffset);
                 h.Press("space");
-                Assert.True(Until(h, () => Directory.Exists(h.SaveRoot) && Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories).Length > 0, 5));
-                string save = Assert.Single(Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories));
+                Assert.True(Until(h, () => h.SaveFiles().Length > 0, 5));
+                string save = Assert.Single(h.SaveFiles());
                 Assert.Contains("<BeatOffset>20</BeatOffset>", File.ReadAllText(save));
 
                 // Back on the buttons: Restart level.

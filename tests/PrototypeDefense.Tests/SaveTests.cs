@@ -20,7 +20,7 @@ namespace PrototypeDefense.Tests
                 Mp3MusicPlayer.SecondaryOffset = 40;
                 Game1.SaveGlobalOptions();
                 h.Game.HandleSaveLoadOptions();
-                Assert.Single(Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories));
+                Assert.Single(h.SaveFiles());
 
                 Game1.SetOptionsDefault();
                 Game1.ResetProgress();
@@ -48,7 +48,7 @@ namespace PrototypeDefense.Tests
                 Game1.SetDifficulty(2);
                 Game1.SaveGlobalOptions();
                 h.Game.HandleSaveLoadOptions();
-                string file = Assert.Single(Directory.GetFiles(h.SaveRoot, "GameOptions.sav", SearchOption.AllDirectories));
+                string file = Assert.Single(h.SaveFiles());
                 File.WriteAllText(file, File.ReadAllText(file).Replace("<SaveVersion>1<", "<SaveVersion>2<"));
 
                 Game1.LoadGlobalOptions();
